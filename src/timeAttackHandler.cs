@@ -23,7 +23,7 @@ public class timeAttackHandler : MonoBehaviour
     GPLeaderBoard loadedLeaderboard;
 
     string[] levelCorr = new string[] { "melbourne", "shangai", "sakhir", "barcellona", "monaco", "montreal", "a1ring", "silverstone", "hockenheim", "hungaroring", "spa", "monza", "suzuka", "interlagos", "dubai" };
-    string[] title = new string[] { "Austrian GP", "Chinese GP", "Bahrein GP", "Spanish GP", "Monaco GP", "Canadian GP", "Austrian GP", "British GP", "German GP", "Hungarian GP", "Belgian GP", "Italian GP", "Japanese GP", "Brazilian GP", "Emirates GP" };
+    string[] title = new string[] { "Australian GP", "Chinese GP", "Bahrein GP", "Spanish GP", "Monaco GP", "Canadian GP", "Austrian GP", "British GP", "German GP", "Hungarian GP", "Belgian GP", "Italian GP", "Japanese GP", "Brazilian GP", "Emirates GP" };
 
     void Start()
     {

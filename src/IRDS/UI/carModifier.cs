@@ -463,6 +463,10 @@ namespace IRDS.UI
 				idsw[1].grip = idsw[3].grip;
 
 				terrainCheckCounter++;
+				if (terrainCheckCounter >= 10)
+				{
+					checkTerrain();
+				}
 			}
 
 

@@ -281,7 +281,7 @@ namespace IRDS.UI
             if (MenuUIAnimator.raceMode > 0)
             {
 
-                if (!PlayerPrefs.HasKey("laps"))
+                if (!PlayerPrefs.HasKey("Laps"))
                 {
                     transform.Find("PitMenu").Find("MediumButton").GetChild(2).GetComponent<UILabel>().text = "~15 Laps";
                     transform.Find("PitMenu").Find("SoftButton").GetChild(2).GetComponent<UILabel>().text = "~10 Laps";
@@ -317,7 +317,7 @@ namespace IRDS.UI
             }
             if (MenuUIAnimator.raceMode == 0)
             {
-                if (!PlayerPrefs.HasKey("LapsChamps"))
+                if (!PlayerPrefs.HasKey("LapsChamp"))
                 {
                     transform.Find("PitMenu").Find("MediumButton").GetChild(2).GetComponent<UILabel>().text = "~15 Laps";
                     transform.Find("PitMenu").Find("SoftButton").GetChild(2).GetComponent<UILabel>().text = "~10 Laps";
@@ -702,6 +702,7 @@ namespace IRDS.UI
         {
             targetCar = IRDSStatistics.CurrentCar.GetComponent<IRDSDrivetrain>();
             targetSpeed = targetCar.gameObject.GetComponent<IRDSCarControllInput>();
+            GetAllDataCar();
         }
 
         /// <summary>

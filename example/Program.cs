@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// The start: plays the engine's part. It sets the menu's choices, builds the race scene, runs the countdown and a
+// three-lap race by moving the cars through the track's triggers and setting their telemetry, and prints the HUD's
+// labels as the game's scripts change them, then the standings the game saved and the scene it loaded.
+public static class Program
+{
+	public static void Main()
+	{
+		UnityEngine.Random.InitState(7);
+		PlayerPrefs.DeleteAll();
+		MenuUIAnimator.raceMode = 1;
+		MenuUIAnimator.trackNumber = 7;
+		preRacepreQuali.isRace = true;
+		PlayerPrefs.SetInt("Laps", 3);
+		PlayerPrefs.SetString("tire", "TireSoft");
+		PlayerPrefs.SetInt("actualControl", 1);
+		RaceScene scene = RaceScene.Build();
+		var hud = scene.hud;
+		var watched = new Dictionary<string, UILabel> { { "lap", hud.playerLap }, { "position", hud.playerPosition }, { "last lap", hud.lastLap }, { "best lap", hud.bestLapF } };
+		var shown = new Dictionary<string, string>();
+		var sand = new PhysicMaterial("sandGrass");
+		var asphalt = new PhysicMaterial("asphalt");
+		float[] lapTime = { 60, 58, 61, 63, 64, 66 };
+		float[] progress = new float[scene.cars.Count];
+		var marks = new (float at, BoxCollider trigger)[] { (0.1f, scene.sectorOne), (0.3f, scene.drsZone), (0.5f, scene.lapHalf), (1f, scene.lapLine) };
+		Vector3[] park = scene.cars.Select(c => c.transform.position).ToArray();
+		const float frame = 0.25f;
+		bool lightsOut = false;
+		float nextGauges = 10f;
+
+		while (SceneManager.GetActiveScene().name != "RaceResults" && Time.time < 600f)
+		{
+			for (int i = 0; i < scene.cars.Count; i++)
+			{
+				carModifier car = scene.cars[i];
+				float before = progress[i];
+				if (IRDSStatistics.canRace) progress[i] += frame / lapTime[i];
+				car.transform.position = park[i];
+				foreach (var mark in marks)
+				{
+					if (Math.Floor(before - mark.at) != Math.Floor(progress[i] - mark.at)) car.transform.position = mark.trigger.transform.position;
+				}
+			}
+			int[] order = Enumerable.Range(0, progress.Length).OrderByDescending(i => progress[i]).ToArray();
+			for (int rank = 0; rank < order.Length; rank++) scene.cars[order[rank]].GetComponent<IRDSCarControllerAI>().racePosition = rank + 1;
+			Drive(scene.player, progress[0], sand, asphalt);
+
+			EngineLoop.RunFrame(frame);
+
+			if (!lightsOut && IRDSStatistics.canRace)
+			{
+				lightsOut = true;
+				Console.WriteLine($"[{Time.time,6:0.0}s] lights out");
+			}
+			foreach (var label in watched)
+			{
+				if (shown.TryGetValue(label.Key, out string old) ? old != label.Value.text : !string.IsNullOrEmpty(label.Value.text))
+				{
+					shown[label.Key] = label.Value.text;
+					Console.WriteLine($"[{Time.time,6:0.0}s] {label.Key}: {label.Value.text}");
+				}
+			}
+			if (Time.time >= nextGauges && hud.gearText.text != null)
+			{
+				nextGauges += 20f;
+				Console.WriteLine($"[{Time.time,6:0.0}s] speed {hud.Speed.text} km/h, gear {hud.gearText.text}, rpm {hud.rpmText.text}, lap time {hud.currentLap.text}");
+			}
+		}
+
+		Console.WriteLine("Standings saved by the game (driver, fastest lap, laps):");
+		string[] order2 = PlayerPrefsX.GetStringArray("raceResult");
+		string[] fastest = PlayerPrefsX.GetStringArray("fastestLaps");
+		string[] laps = PlayerPrefsX.GetStringArray("lapsCompleted");
+		for (int i = 0; i < order2.Length; i++) Console.WriteLine($"  P{i + 1}: driver {order2[i]}  {fastest[i]}  {laps[i]}");
+		Console.WriteLine("Loaded scene: " + SceneManager.GetActiveScene().name);
+	}
+
+	// The player's telemetry as the car physics would give it: rpm, gear, speed, tyre temperature rising with the
+	// distance run, and a stretch of sand and grass late in each lap.
+	static void Drive(carModifier car, float progress, PhysicMaterial sand, PhysicMaterial asphalt)
+	{
+		float t = Time.time;
+		var drivetrain = car.GetComponent<IRDSDrivetrain>();
+		var input = car.GetComponent<IRDSCarControllInput>();
+		input.CarSpeed = IRDSStatistics.canRace ? 55f + 15f * (float)Math.Sin(t / 3f) : 0f;
+		input.throttleInput = 1f;
+		drivetrain.Rpm = IRDSStatistics.canRace ? 9000f + 3000f * (float)Math.Sin(t) : 3000f;
+		drivetrain.gear = IRDSStatistics.canRace ? 2 + (int)(input.CarSpeed / 12f) : 1;
+		car.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, input.CarSpeed);
+		float lapFraction = progress - (float)Math.Floor(progress);
+		foreach (IRDSWheel wheel in car.GetComponentsInChildren<IRDSWheel>())
+		{
+			wheel.tyreTemp = 0.1f * progress;
+			wheel.currentMaterial = lapFraction > 0.7f && lapFraction < 0.75f ? sand : asphalt;
+		}
+	}
+}
