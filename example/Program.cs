@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using IRDS.UI;
 using UnityEngine.SceneManagement;
 
 // The start: plays the engine's part. It sets the menu's choices, builds the race scene, runs the countdown and a
@@ -26,7 +27,7 @@ public static class Program
 		var sand = new PhysicMaterial("sandGrass");
 		var asphalt = new PhysicMaterial("asphalt");
 		float[] lapTime = { 60, 58, 61, 63, 64, 66 };
-		float[] progress = new float[scene.cars.Count];
+		float[] progress = Enumerable.Repeat(-0.01f, scene.cars.Count).ToArray();
 		var marks = new (float at, BoxCollider trigger)[] { (0.1f, scene.sectorOne), (0.3f, scene.drsZone), (0.5f, scene.lapHalf), (1f, scene.lapLine) };
 		Vector3[] park = scene.cars.Select(c => c.transform.position).ToArray();
 		const float frame = 0.25f;
@@ -65,7 +66,7 @@ public static class Program
 					Console.WriteLine($"[{Time.time,6:0.0}s] {label.Key}: {label.Value.text}");
 				}
 			}
-			if (Time.time >= nextGauges && hud.gearText.text != null)
+			if (Time.time >= nextGauges && hud.playerLap.text != "Finish")
 			{
 				nextGauges += 20f;
 				Console.WriteLine($"[{Time.time,6:0.0}s] speed {hud.Speed.text} km/h, gear {hud.gearText.text}, rpm {hud.rpmText.text}, lap time {hud.currentLap.text}");

@@ -249,6 +249,7 @@ public class RaceScene
 		damage.DriveThroughTS = driveThrough;
 		var mod = car.AddComponent<carModifier>();
 		mod.playercar = isPlayer;
+		mod.idsw = car.GetComponentsInChildren<IRDSWheel>(true);
 		mod.thisPitStrategy = new pitCluster { startingTires = index % 5, boxLap = 2 };
 		if (isPlayer)
 		{

@@ -12,7 +12,8 @@ public class IRDSCarControllerAI : MonoBehaviour
 	public float fastestLapTime;
 	public IRDSPlayerSettings playerSettings;
 	public event Action<bool> onWrongWay;
-	int lap = 1, position;
+	// The race begins on lap 0, behind the line: crossing it starts lap 1 and the timing.
+	int lap, position;
 	bool wrong;
 	float lapStartTime, lastLapTime;
 
@@ -36,13 +37,16 @@ public class IRDSCarControllerAI : MonoBehaviour
 
 	public int GetLap() { return lap; }
 
-	// A higher lap ends the running one; a lower or equal lap only sets the number.
+	// A higher lap ends the running one (timed from lap 1 on); a lower or equal lap only sets the number.
 	public void SetLap(int l)
 	{
 		if (l > lap)
 		{
-			lastLapTime = Time.time - lapStartTime;
-			if (fastestLapTime == 0 || lastLapTime < fastestLapTime) fastestLapTime = lastLapTime;
+			if (lap >= 1)
+			{
+				lastLapTime = Time.time - lapStartTime;
+				if (fastestLapTime == 0 || lastLapTime < fastestLapTime) fastestLapTime = lastLapTime;
+			}
 			lapStartTime = Time.time;
 		}
 		lap = l;

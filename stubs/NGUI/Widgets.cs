@@ -4,7 +4,8 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
 	// An edge anchored to a target: relative (0..1 across the target) plus an absolute offset.
-	public class Anchor
+	// A struct, so a copied widget gets its own anchors.
+	public struct Anchor
 	{
 		public Transform target;
 		public float relative, absolute;
@@ -14,7 +15,7 @@ public class UIWidget : MonoBehaviour
 
 	public Color color = Color.white;
 	public int depth;
-	public Anchor leftAnchor = new Anchor(), rightAnchor = new Anchor(), bottomAnchor = new Anchor(), topAnchor = new Anchor();
+	public Anchor leftAnchor, rightAnchor, bottomAnchor, topAnchor;
 
 	public float alpha { get { return color.a; } set { color.a = value; } }
 }
