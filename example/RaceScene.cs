@@ -277,6 +277,6 @@ public class RaceScene
 
 	public static void Run(float seconds, float frame = 0.1f)
 	{
-		for (float t = 0; t < seconds - 1e-4f; t += frame) EngineLoop.RunFrame(frame);
+		for (int i = (int)System.Math.Round(seconds / frame); i > 0; i--) EngineLoop.RunFrame(frame);
 	}
 }

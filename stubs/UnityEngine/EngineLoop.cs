@@ -31,7 +31,8 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time { get; internal set; }
+		internal static double clock;
+		public static float time { get { return (float)clock; } }
 		public static float deltaTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
@@ -51,7 +52,7 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.deltaTime = seconds * Time.timeScale;
-			Time.time += Time.deltaTime;
+			Time.clock += (double)seconds * Time.timeScale;
 			foreach (AsyncOperation op in loading.ToArray()) { loading.Remove(op); op.onDone(); op.isDone = true; }
 			StartPending();
 			if (Time.deltaTime > 0)
@@ -79,7 +80,7 @@ namespace UnityEngine
 			loading.Clear();
 			coroutines.Clear();
 			touching.Clear();
-			Time.time = 0;
+			Time.clock = 0;
 			Time.deltaTime = 0;
 			Time.timeScale = 1;
 			Resources.assets.Clear();
