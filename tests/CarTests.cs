@@ -1,0 +1,364 @@
+using IRDS.UI;
+using UnityEngine;
+using Xunit;
+
+public class CarTests
+{
+	static readonly string[] Wh = { "WheelRL1", "WheelRR2", "WheelFR3", "WheelFL4" };
+	static void F(float t = .1f) => RaceScene.Run(t);
+	static T G<T>(Component c) where T : Component => c.GetComponent<T>();
+	static void At(Component c, Component t) { c.transform.position = t.transform.position; F(); }
+	static Transform Halo(Component c) => c.transform.Find("Body/MainBody/Center/F14T_RIGGED/F14TEXTERIOR_LOD0/HaloLods(Clone)");
+	static Material Mat(Component c, string p) => c.transform.Find(p).GetComponent<MeshRenderer>().sharedMaterial;
+	static Material Tyre(Component c, int i) => c.transform.Find(Wh[i] + "/Tire").GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
+	static float Lift(Component c, string w) => c.transform.Find(w).GetComponent<IRDSWing>().liftCoefficient;
+	static GameObject Dist(Component c) => c.transform.Find("HeatDistortion(Clone)").gameObject;
+	static void Temps(RaceScene s, params float[] t) { for (int i = 0; i < 4; i++) s.player.idsw[i].tyreTemp = t[i]; F(); }
+
+	[Fact]
+	public void Job01_CarSetUpGivesTyresVentsAndAiTyres()
+	{
+		var s = Race.Start(tire: "TireHard");
+		var p = s.player;
+		for (int i = 0; i < 4; i++) Assert.Equal("TireHard", Tyre(p, i).name);
+		Assert.All(p.idsw, w => Assert.Equal(1.8f, w.grip));
+		Assert.NotNull(p.transform.Find("WheelFR3/Caliper/BrakeVentFR(Clone)"));
+		Assert.NotNull(p.transform.Find("WheelFL4/Caliper/BrakeVentFL(Clone)"));
+		Assert.NotNull(Halo(p));
+		var c = s.cars[1];
+		var m = Tyre(c, 0);
+		Assert.Equal("1 (Instance)", m.name);
+		for (int i = 0; i < 4; i++)
+		{
+			Assert.Same(m, Tyre(c, i));
+			Assert.Same(m, Mat(c, Wh[i] + "/CamberTransform/Tire/Tire_LOD1"));
+		}
+		Assert.All(c.idsw, w => { Assert.Equal(4f, w.maxGrip); Assert.Equal(20000f, w.brakeFrictionTorque); w.grip = 3; });
+		Assert.Null(c.transform.Find("WheelFR3/Caliper/BrakeVentFR(Clone)"));
+		Assert.False(G<EngineAudio>(c).enabled);
+		// a spawned copy (wheels at grip 3, a LOD sibling on one tyre, which the scene lacks) gets the shader and grip 2
+		RaceScene.Add<MeshRenderer>(c.transform.Find("WheelRL1/Tire").gameObject, "L1").sharedMaterial = new Material((Shader)null);
+		var k = Object.Instantiate(c.gameObject);
+		Assert.Same(Resources.Load("tireShaderSimple"), Mat(k.transform, "WheelRL1/Tire/L1").shader);
+		F();
+		Assert.All(k.GetComponentsInChildren<IRDSWheel>(), w => Assert.Equal(2f, w.grip));
+	}
+
+	[Fact]
+	public void WingSuspensionAndHaloFollowSavedSetup()
+	{
+		foreach (var (f, su, d, tr) in new[] { (0, 0, -.1f, -.004f), (2, 2, .1f, .02f) })
+		{
+			var s = Race.Start(prefs: () =>
+			{
+				PlayerPrefs.SetInt("fwingSetup", f);
+				PlayerPrefs.SetInt("rwingSetup", 2 - f);
+				PlayerPrefs.SetInt("suspensionSetup", su);
+				PlayerPrefs.SetInt("Halo", f == 0 ? 1 : 0);
+			});
+			foreach (var c in new[] { s.player, s.cars[1] })
+			{
+				Assert.Equal(d, Lift(c, "FrontWing"), 5);
+				Assert.Equal(-d, Lift(c, "RearWing"), 5);
+				Assert.All(c.idsw, w => Assert.Equal(tr, w.suspensionTravel, 5));
+				Assert.Equal(f > 0, (bool)Halo(c));
+			}
+		}
+	}
+
+	[Fact]
+	public void Job02_TyreWearLowersGripPastRangeRearFollows()
+	{
+		// 3 laps: Soft range 0.275*2 = 0.55, decay 0.0385, fresh grip 2.0
+		var s = Race.Start();
+		var w = s.player.idsw;
+		Temps(s, 5, 5, .56925f, .29425f);
+		Assert.Equal(1.5f, w[2].grip, 4);
+		Assert.Equal(1.5f, w[0].grip, 4);
+		Assert.Equal(2f, w[3].grip);
+		Assert.Equal(2f, w[1].grip);
+		// FL is half-way through the car's range 0.5885: the HUD shows 50% wear (twice-scaled HUD: 74%)
+		var col = s.hud.radFL.color;
+		Assert.Equal(1f, col.r, 3);
+		Assert.Equal(1f, col.g, 3);
+		Temps(s, 0, 0, 1, 1);
+		Assert.All(w, x => Assert.Equal(1.4f, x.grip, 5));
+	}
+
+	[Fact]
+	public void TyreRangeScalesWithLapCount()
+	{
+		foreach (var (m, l, o, r) in new[] { (1, 2, 2, .275f), (1, 4, 4, .55f), (1, 5, 5, 1.375f), (1, 6, 6, .275f), (0, 5, 3, 1.375f), (0, 4, 5, .55f) })
+		{
+			var s = Race.Start(l, mode: m, prefs: () => PlayerPrefs.SetInt("Laps", o));
+			Temps(s, 0, 0, r + .01925f, 0);
+			Assert.Equal(1.5f, s.player.idsw[2].grip, 3);
+		}
+	}
+
+	[Fact]
+	public void Job03_DrsZoneRemovesDragUntilThrottleLift()
+	{
+		var s = Race.Start(race: false);
+		var p = s.player;
+		var ar = G<IRDSAerodynamicResistance>(p);
+		var inp = G<IRDSCarControllInput>(p);
+		inp.throttleInput = 1;
+		s.Pass(s.cars[1], s.drsZone);
+		Assert.True(s.drsZone.gameObject.activeSelf);
+		s.Pass(p, s.drsZone);
+		Assert.False(s.drsZone.gameObject.activeSelf);
+		F(.3f);
+		Assert.Equal(Vector3.zero, ar.coefficients);
+		Assert.Equal(new Color(241f / 255, 1, 0), s.hud.drsIcon.color);
+		inp.throttleInput = 0;
+		F();
+		Assert.Equal(new Vector3(.5f, .8f, .3f), ar.coefficients);
+		Assert.Equal(new Color(68f / 255, 68f / 255, 68f / 255), s.hud.drsIcon.color);
+	}
+
+	[Fact]
+	public void DrsZoneQualiStaysAndBrakeEndsDrs()
+	{
+		var s = Race.Start();
+		var z = s.drsZone;
+		Assert.False(z.transform.parent.gameObject.activeSelf);
+		z.transform.parent.gameObject.SetActive(true);
+		z.tag = "drsZoneQuali";
+		var ar = G<IRDSAerodynamicResistance>(s.player);
+		var inp = G<IRDSCarControllInput>(s.player);
+		inp.throttleInput = 1;
+		s.Pass(s.player, z);
+		Assert.True(z.gameObject.activeSelf);
+		Assert.Equal(Vector3.zero, ar.coefficients);
+		inp.brake = .5f;
+		F();
+		Assert.Equal(new Vector3(.5f, .8f, .3f), ar.coefficients);
+	}
+
+	[Fact]
+	public void Job04_AutoBrakeZoneCapsSpeedAndRestores()
+	{
+		var s = Race.Start(prefs: () => autoBrakeLogic.autoBrakeEnabled = true);
+		var p = s.player;
+		var inp = G<IRDSCarControllInput>(p);
+		var dt = G<IRDSDrivetrain>(p);
+		var rb = G<Rigidbody>(p);
+		Assert.Equal(1f, inp.steerHelpFactor);
+		rb.velocity = new Vector3(0, 0, 28);
+		At(p, s.brakeZone);
+		Assert.True(autoBrakeLogic.isAutoBraking);
+		Assert.Equal(.8f, inp.ABSSlip);
+		Assert.Equal(new[] { 9000f, 9000f, 13000f, 13000f }, System.Array.ConvertAll(p.idsw, w => w.brakeFrictionTorque));
+		dt.throttle = dt.throttleInput = 1;
+		F();
+		Assert.Equal(0f, dt.throttle + dt.throttleInput);
+		Assert.Equal(.2f, inp.brake);
+		rb.velocity = new Vector3(0, 0, 26);
+		dt.throttle = 1;
+		F();
+		Assert.Equal(1f, dt.throttle);
+		At(p, s.lapHalf);
+		Assert.False(autoBrakeLogic.isAutoBraking);
+		Assert.Equal(.7f, inp.ABSSlip);
+		Assert.Equal(new[] { 4000f, 4000f, 15000f, 15000f }, System.Array.ConvertAll(p.idsw, w => w.brakeFrictionTorque));
+		F();
+		Assert.Equal(1f, dt.throttle);
+		// an "80" zone caps at 22
+		s.brakeZone.tag = "80";
+		At(p, s.brakeZone);
+		F();
+		Assert.Equal(0f, dt.throttle);
+	}
+
+	[Fact]
+	public void AutoBrakeOffIgnoresZoneAndSteerHelpFollowsSetting()
+	{
+		var s = Race.Start();
+		var p = s.player;
+		var dt = G<IRDSDrivetrain>(p);
+		var inp = G<IRDSCarControllInput>(p);
+		G<Rigidbody>(p).velocity = new Vector3(0, 0, 40);
+		dt.throttle = 1;
+		At(p, s.brakeZone);
+		F();
+		Assert.Equal(1f, dt.throttle);
+		Assert.False(autoBrakeLogic.isAutoBraking);
+		Assert.Equal(0f, inp.ABSSlip);
+		Assert.All(p.idsw, w => Assert.Equal(10000f, w.brakeFrictionTorque));
+		autoBrakeLogic.autoBrakeEnabled = true;
+		F();
+		Assert.Equal(1f, inp.steerHelpFactor);
+		autoBrakeLogic.autoBrakeEnabled = false;
+		F();
+		Assert.Equal(.01f, inp.steerHelpFactor);
+	}
+
+	[Fact]
+	public void Job05_PitStopFitsChosenTyresAndRepairsWings()
+	{
+		var s = Race.Start();
+		var p = s.player;
+		var h = s.hud;
+		var d = G<damageLogic>(p);
+		var rb = G<Rigidbody>(p);
+		var fl = G<IRDSWheel>(d.wheelFL.transform);
+		d.frontWingDamage = d.rearWingDamage = .5f;
+		s.Pass(p, s.pitEntrance);
+		Assert.True(h.pitWindow.activeSelf);
+		p.setTireRange("TireHard");
+		fl.onGround = false;
+		rb.constraints = RigidbodyConstraints.FreezeAll;
+		F();
+		fl.onGround = true;
+		F();
+		Assert.True(h.pitWindow.activeSelf);
+		Assert.Equal(.5f, d.rearWingDamage);
+		rb.constraints = RigidbodyConstraints.None;
+		F();
+		Assert.False(h.pitWindow.activeSelf);
+		Assert.Equal(0f, d.frontWingDamage + d.rearWingDamage);
+		foreach (var w in Wh) Assert.Equal("TireHard", p.transform.Find(w + "/CamberTransform/Tire").GetChild(0).GetComponent<MeshRenderer>().sharedMaterial.name);
+		Assert.All(p.idsw, w => { Assert.Equal(1.8f, w.maxGrip); Assert.Equal(1.8f, w.grip); });
+		var a = h.alreadySaid;
+		a[0] = a[1] = a[3] = true;
+		s.Pass(p, s.pitExit);
+		Assert.Equal(new[] { false, false, false, true }, a);
+		Assert.Equal(AnimationOrTween.Direction.Reverse, s.driveThrough.direction);
+		var ai = G<IRDSCarControllerAI>(p);
+		ai.driveThroughPits = a[0] = true;
+		s.Pass(p, s.pitExit);
+		Assert.False(ai.driveThroughPits);
+		Assert.Equal(new[] { true, false, false, false }, a);
+	}
+
+	[Fact]
+	public void AiAsksToPitAtSectorOneOnBoxLap()
+	{
+		var s = Race.Start();
+		for (int i = 1; i < 3; i++)
+		{
+			G<IRDSCarControllerAI>(s.cars[i]).SetLap(i + 1);
+			s.Pass(s.cars[i], s.sectorOne);
+		}
+		Assert.True(G<IRDSCarControllInput>(s.cars[1]).goPits);
+		Assert.False(s.cars[1].goPit);
+		Assert.False(G<IRDSCarControllInput>(s.cars[2]).goPits);
+	}
+
+	[Fact]
+	public void Job06_LapTriggersAdvanceLapOnceAndTellHud()
+	{
+		var s = Race.Start(5).Green();
+		var p = s.player;
+		var ai = G<IRDSCarControllerAI>(p);
+		F(59);
+		s.Pass(p, s.lapLine);
+		Assert.Equal(1, ai.GetLap());
+		s.Pass(p, s.sectorOne);
+		s.Pass(p, s.lapLine);
+		Assert.Equal("Lap 2/5", s.hud.playerLap.text);
+		F(59);
+		s.Pass(p, s.lapHalf);
+		s.Pass(p, s.lapLine);
+		Assert.Equal(3, ai.GetLap());
+		Assert.Equal("Lap 3/5", s.hud.playerLap.text);
+		// a lap the controller already counted is not advanced again
+		s.Pass(p, s.sectorOne);
+		ai.SetLap(4);
+		s.Pass(p, s.lapLine);
+		Assert.Equal(4, ai.GetLap());
+		Assert.Equal("Lap 3/5", s.hud.playerLap.text);
+	}
+
+	[Fact]
+	public void Job07_WrongWayBannerCountsDownAndClears()
+	{
+		var s = Race.Start();
+		var ai = G<IRDSCarControllerAI>(s.player);
+		ai.wrongWay = true;
+		F(1.9f);
+		Assert.False(s.hud.wwayOb.activeSelf);
+		F(2.7f);
+		Assert.True(s.hud.wwayOb.activeSelf);
+		Assert.Equal("WRONG WAY!\nDisqualified in 7", s.hud.wwayOb.GetComponentInChildren<UILabel>().text);
+		ai.wrongWay = false;
+		F();
+		Assert.False(s.hud.wwayOb.activeSelf);
+	}
+
+	[Fact]
+	public void WrongWayDisqualifiesAfter12sAsDnf()
+	{
+		var s = Race.Start();
+		var ai = G<IRDSCarControllerAI>(s.player);
+		ai.wrongWay = true;
+		F(5);
+		ai.wrongWay = false;
+		F();
+		ai.wrongWay = true;
+		F(11.8f);
+		Assert.False(PlayerPrefs.HasKey("raceResult"));
+		F(.4f);
+		Assert.Equal(new[] { "1", "2", "3", "4", "5", "0" }, PlayerPrefsX.GetStringArray("raceResult"));
+		F(4.6f);
+		Assert.NotEqual("RaceResults", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		F(.7f);
+		Assert.Equal("RaceResults", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void Job08_LookAheadLoweredAndRestored()
+	{
+		var s = Race.Start();
+		var c = s.cars[1];
+		var ai = G<IRDSCarControllerAI>(c);
+		ai.LOOKAHEAD_FACTOR = .8f;
+		s.Pass(c, s.lookAheadIn);
+		Assert.Equal(.3f, ai.LOOKAHEAD_FACTOR);
+		s.Pass(c, s.lookAheadOut);
+		Assert.Equal(.8f, ai.LOOKAHEAD_FACTOR);
+	}
+
+	[Fact]
+	public void Job09_TyresGetDirtyOnSandGrassAndClean()
+	{
+		var s = Race.Start();
+		var p = s.player;
+		foreach (var w in p.idsw) w.currentMaterial = new PhysicMaterial("sandGrass");
+		// checkTerrain runs every 10th FixedUpdate, one wheel per call: 81 steps give each wheel 2 visits
+		F(8);
+		for (int i = 0; i < 4; i++) Assert.Equal(.1f, Tyre(p, i).color.a, 4);
+		for (int i = 0; i < 4; i++) p.idsw[i].currentMaterial = i < 2 ? new PhysicMaterial("asphalt") : null;
+		F(4);
+		for (int i = 0; i < 4; i++) Assert.Equal(.09f, Tyre(p, i).color.a, 4);
+	}
+
+	[Fact]
+	public void Job10_HeatDistortionShownOnlyAtLowSpeed()
+	{
+		var s = Race.Start(prefs: () => PlayerPrefs.SetInt("GraphicsLevel", 1));
+		var rb = G<Rigidbody>(s.player);
+		Assert.True(Dist(s.player).activeSelf);
+		rb.velocity = new Vector3(0, 0, 5.1f);
+		F();
+		Assert.False(Dist(s.player).activeSelf);
+		rb.velocity = new Vector3(0, 0, 5);
+		F();
+		Assert.True(Dist(s.player).activeSelf);
+		var c = s.cars[1];
+		G<Rigidbody>(c).velocity = new Vector3(0, 0, 6);
+		F();
+		G<Rigidbody>(c).velocity = Vector3.zero;
+		F();
+		Assert.False(Dist(c).activeSelf);
+	}
+
+	[Fact]
+	public void HeatDistortionHiddenWithLowGraphics()
+	{
+		var s = Race.Start();
+		F();
+		Assert.False(Dist(s.player).activeSelf);
+	}
+}

@@ -1,0 +1,450 @@
+using System.Linq;
+using IRDS.UI;
+using SA.Common.Pattern;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class HudTests
+{
+	RaceScene s;
+	odometerHandler h;
+	static readonly string[] Wn = { "WheelFL4", "WheelFR3", "WheelRL1", "WheelRR2" };
+
+	RaceScene Go(int laps = 3, bool race = true, int mode = 1, System.Action p = null)
+	{
+		s = Race.Start(laps, "TireSoft", race, mode, p);
+		h = s.hud;
+		SceneManager.LoadScene("Race");
+		return s;
+	}
+	T P<T>() where T : Component => s.player.GetComponent<T>();
+	IRDSWheel W(string n) => s.player.transform.Find(n).GetComponent<IRDSWheel>();
+	GameObject Drs => s.drsZone.transform.parent.gameObject;
+	AudioSource Radio => h.GetComponent<AudioSource>();
+	static void F() => EngineLoop.RunFrame(.1f);
+	static void Run(float t) => RaceScene.Run(t);
+	static string Scene => SceneManager.GetActiveScene().name;
+	static string J(params string[] a) => string.Join(" ", a);
+	static string T(params UILabel[] l) => J(l.Select(x => x.text).ToArray());
+	static string[] Res(string k = "raceResult") => PlayerPrefsX.GetStringArray(k);
+	static void Col(float r, float g, UIWidget w)
+	{
+		Assert.Equal(r, w.color.r, 2);
+		Assert.Equal(g, w.color.g, 2);
+	}
+	void Tyres(params float[] t)
+	{
+		for (int i = 0; i < t.Length; i++) W(Wn[i]).tyreTemp = t[i];
+		F();
+	}
+
+	[Fact]
+	public void Job11_StartSetsUpTheHud()
+	{
+		Go();
+		Assert.Equal("~4 Laps ~7 Laps ~10 Laps ~15 Laps ~30 Laps", T(s.pitLabels));
+		// issue 7 mend 2: the first Update finds the wheels and colours them
+		foreach (var w in new[] { h.radFL, h.radFR, h.radRL, h.radRR }) Col(0, 1, w);
+		Assert.False(Drs.activeSelf);
+		var c = P<IRDSPlayerControls>();
+		Assert.Equal(IRDSPlayerControls.ControlType.mobile, c.controlType);
+		Assert.Equal((1, 1), (c.mobileControlSelected, c.initializedControl));
+		var lay = h.touchCont.transform.parent;
+		Assert.Equal("False True False", J(Enumerable.Range(0, 3).Select(i => lay.GetChild(i).gameObject.activeSelf.ToString()).ToArray()));
+		Assert.True(AndroidAdMob.Client.interstitialReady);
+		Assert.Equal("ca-app-pub-0000000000000000/0000000000", AndroidAdMob.Client.unitId);
+		Assert.True(h.semaforo.activeSelf);
+		Run(4.8f);
+		Assert.False(IRDSStatistics.canRace);
+		Assert.True(h.tlightsOn[4].activeSelf);
+		Run(.2f);
+		Assert.True(IRDSStatistics.canRace);
+		Assert.DoesNotContain(h.tlightsOn, l => l.activeSelf);
+	}
+
+	[Fact]
+	public void Job11_PitLabelsAndTyreRangeByLapCount()
+	{
+		Go(5);
+		Assert.Equal("~8 Laps ~15 Laps ~25 Laps ~30 Laps ~40 Laps", T(s.pitLabels));
+		Tyres(.70675f); // half of Soft's five-lap range 0.275 * 5 + 0.0385, scaled once
+		Col(1, 1, h.radFL);
+		Go(p: () => PlayerPrefs.DeleteKey("Laps"));
+		Assert.Equal("~4 Laps ~7 Laps ~10 Laps ~15 Laps ~30 Laps", T(s.pitLabels));
+		Tyres(.29425f); // half of 0.275 * 2 + 0.0385
+		Col(1, 1, h.radFL);
+	}
+
+	[Fact]
+	public void Job11_QualiStart()
+	{
+		Go(race: false);
+		Assert.Equal("_", h.playerPosition.text);
+		Assert.True(s.drsZone.gameObject.activeInHierarchy);
+		var c = P<IRDSPlayerControls>();
+		Assert.Equal(IRDSPlayerControls.ControlType.KeyboardARA, c.controlType);
+		Run(5.2f);
+		Assert.Equal(IRDSPlayerControls.ControlType.mobile, c.controlType);
+		Assert.False(h.alaMobileLabel.activeSelf);
+		Run(3);
+		Assert.True(h.alaMobileLabel.activeSelf);
+	}
+
+	[Fact]
+	public void Job12_GaugesFollowTheCar()
+	{
+		Go();
+		var d = P<IRDSDrivetrain>();
+		d.Rpm = 7500;
+		d.turboAirPresure = 25;
+		P<IRDSCarControllInput>().CarSpeed = 50;
+		foreach (var (g, t) in new[] { (0, "R"), (1, "N"), (3, "2") })
+		{
+			d.gear = g;
+			F();
+			Assert.Equal(t, h.gearText.text);
+		}
+		Assert.Equal(.4985f, h.rpmFill.value, 4);
+		Assert.Equal(.4985f, h.turboFill.value, 4);
+		Assert.Equal("7500 180 --.--.--", T(h.rpmText, h.Speed, h.currentLap));
+		s.Green();
+		Run(2);
+		Assert.Equal("00:02:10", h.currentLap.text);
+	}
+
+	[Fact]
+	public void Job12_SpeedInMph()
+	{
+		Go(p: () => PlayerPrefs.SetInt("speedUnit", 1));
+		P<IRDSCarControllInput>().CarSpeed = 50;
+		F();
+		Assert.Equal("112 mph", J(h.Speed.text, h.ItemsToDisableOnEnd[5].GetComponent<UILabel>().text));
+	}
+
+	[Fact]
+	public void Job13_LapChangeShowsLapsAndOpensDrs()
+	{
+		Go().Green();
+		s.Lap(s.player);
+		Assert.Equal("Lap 2/3 01:00:00 01:00:00", T(h.playerLap, h.lastLap, h.bestLapF));
+		Assert.True(Drs.activeSelf && h.alaMobileLabel.activeSelf);
+	}
+
+	[Fact]
+	public void Job13_LapUnder40sIsUndone()
+	{
+		Go().Green();
+		var ai = P<IRDSCarControllerAI>();
+		s.Lap(s.player);
+		s.Lap(s.player, 30);
+		Assert.Equal(2, ai.GetLap());
+		Assert.Equal("01:00:00 Lap 2/3 01:00:00", J(ai.GetFastestLapTimeString(), h.playerLap.text, h.bestLapF.text));
+		s.Lap(s.player, 50);
+		Assert.Equal("Lap 3/3 00:50:00", T(h.playerLap, h.bestLapF));
+	}
+
+	[Fact]
+	public void Job13_QualiAndPracticeLapLabels()
+	{
+		Go(race: false).Green();
+		s.Lap(s.player);
+		Assert.Equal("Quali 2/3", h.playerLap.text);
+		Go(mode: 3).Green();
+		s.Lap(s.player);
+		Assert.Equal("FP 2", h.playerLap.text);
+	}
+
+	[Fact]
+	public void Job14_PositionLabel()
+	{
+		Go();
+		var ai = P<IRDSCarControllerAI>();
+		ai.racePosition = 3;
+		Assert.Equal("3", h.playerPosition.text);
+		h.useTotalDrivers = true;
+		ai.racePosition = 2;
+		Assert.Equal("2/6", h.playerPosition.text);
+	}
+
+	[Fact]
+	public void Job15_TyreAndWingColoursAndLowTyreCall()
+	{
+		Go();
+		var dl = P<damageLogic>();
+		dl.frontWingDamage = .25f;
+		dl.rearWingDamage = 1;
+		// Soft at 3 laps: range 0.5885 (issue 7 mend 1: scaled once); rear wheels wear six times faster
+		Tyres(0, .29425f, .0490417f, .1f);
+		Col(0, 1, h.radFL);
+		Col(1, 1, h.radFR);
+		Col(1, 1, h.radRL);
+		Col(1, 0, h.radRR);
+		Col(.5f, 1, h.fWing);
+		Col(1, 0, h.rWIng);
+		Assert.Same(h.calls[0], Radio.clip);
+		Assert.True(h.transform.Find("BoxCalling").gameObject.activeSelf);
+		Run(5);
+		Radio.clip = null;
+		Run(2);
+		Assert.Null(Radio.clip);
+	}
+
+	[Fact]
+	public void Job16_TeamRadioCallWaitsForTheOneOnAir()
+	{
+		Go();
+		var a = Radio;
+		var box = h.transform.Find("BoxCalling").GetComponent<TweenScale>();
+		h.teamRadioBox(2);
+		Assert.True(box.gameObject.activeSelf);
+		Assert.Equal(6f, box.duration);
+		Run(.9f);
+		Assert.False(a.isPlaying);
+		Run(.2f);
+		Assert.True(a.isPlaying);
+		Assert.Same(h.calls[2], a.clip);
+		h.teamRadioBox(3);
+		Run(4.5f);
+		Assert.Same(h.calls[2], a.clip);
+		Run(2);
+		Assert.True(a.isPlaying);
+		Assert.Same(h.calls[3], a.clip);
+	}
+
+	[Fact]
+	public void Job17_PitTyreChoice()
+	{
+		Go();
+		h.pitWindow.SetActive(true);
+		h.onChoseMegaSoft();
+		Assert.False(h.pitWindow.activeSelf);
+		Tyres(.066f); // half of MegaSoft's 0.055 * 2 + 0.022
+		Col(1, 1, h.radFL);
+		Assert.Equal(2.2f, W("WheelFR3").grip);
+	}
+
+	[Fact]
+	public void Job18_CameraChangeCyclesModelsAndEngineVolume()
+	{
+		Go();
+		var v = P<AudioSource>();
+		Assert.Equal(.7f, v.volume, 3);
+		h.onCamChange();
+		Assert.True(h.halfCar.activeSelf && h.steeringWheel.activeSelf && h.driverScaled.activeSelf);
+		Assert.False(h.fullCar.activeSelf);
+		Assert.Equal(.98f, v.volume, 3);
+		h.onCamChange();
+		h.onCamChange();
+		Assert.True(h.fullCar.activeSelf);
+		Assert.False(h.halfCar.activeSelf || h.steeringWheel.activeSelf || h.driverScaled.activeSelf);
+		Assert.Equal(.7f, v.volume, 3);
+	}
+
+	[Fact]
+	public void Job18_FavouriteViewReturnsAtStart()
+	{
+		Go();
+		h.onCamChange();
+		h.onPause();
+		Assert.Equal(1, PlayerPrefs.GetInt("favCam"));
+		Go(p: () => PlayerPrefs.SetInt("favCam", 2));
+		Run(.5f);
+		Assert.Equal(.1f, h.targetCam.distance);
+		Assert.True(h.halfCar.activeSelf);
+	}
+
+	[Fact]
+	public void Job19_PauseAndResume()
+	{
+		Go();
+		var g = h.rpmText.transform.parent.gameObject;
+		h.onPause();
+		Assert.True(h.pauseUI.activeSelf);
+		Assert.False(g.activeSelf);
+		Assert.Equal((0f, 0f), (Time.timeScale, AudioListener.volume));
+		h.onResume();
+		Assert.True(g.activeSelf);
+		Assert.False(h.pauseUI.activeSelf || h.pitWindow.activeSelf);
+		Assert.Equal((1f, 1f), (Time.timeScale, AudioListener.volume));
+	}
+
+	[Fact]
+	public void Job19_TimeAttackBestLapSavedAndSubmitted()
+	{
+		Go(mode: 3).Green();
+		s.Lap(s.player);
+		var b = Singleton<GooglePlayManager>.Instance.GetLeaderBoard("lb_melbourne");
+		h.onPause();
+		Assert.Equal(60f, PlayerPrefs.GetFloat("0lap"), 3);
+		Assert.Equal(60000, b.GetCurrentPlayerScore(0, 0).LongScore);
+		h.onResume();
+		P<IRDSCarControllerAI>().fastestLapTime = 40;
+		h.onPause();
+		Assert.Equal(60f, PlayerPrefs.GetFloat("0lap"), 3);
+		Assert.Equal(60000, b.GetCurrentPlayerScore(0, 0).LongScore);
+	}
+
+	[Fact]
+	public void Job20_ControlSchemeAndTiltCamera()
+	{
+		Go(p: () => PlayerPrefs.SetInt("actualControl", 0));
+		var c = P<IRDSPlayerControls>();
+		var sel = GameObject.Find("LevelLoad").GetComponent<IRDSLevelLoadVariables>().otherPlayers[0].controlAsigments;
+		var cam = h.maincam.transform;
+		string St() => J(new[] { h.tiltCont, h.touchCont, h.analogCont, h.lapelTilt, h.labelTap, h.pauseUI, h.controlUI }.Select(o => o.activeSelf ? "1" : "0").Append(sel.mobileControlSelected + "" + c.mobileControlSelected).ToArray());
+		Input.acceleration = new Vector3(.25f, 0, 0);
+		h.onSetAnalog();
+		Run(.2f);
+		Assert.Equal("0 0 1 0 1 1 0 22", St());
+		Assert.Equal(0, cam.eulerAngles.z, 2);
+		h.onSetTilt();
+		Assert.Equal("1 0 0 1 0 1 0 00", St());
+		F();
+		Assert.Equal(359, cam.eulerAngles.z, 2); // one sample of x 0.25 in the window of ten: -1 degree
+		Run(.9f);
+		Assert.Equal(350, cam.eulerAngles.z, 2);
+		h.onSetTap();
+		Assert.Equal("0 1 0 0 1 1 0 11", St());
+	}
+
+	[Fact]
+	public void Job21_GapToCarsAheadAndBehind()
+	{
+		Go();
+		var o = s.cars[2].GetComponent<IRDSCarControllerAI>();
+		var tw = h.gapAfter.transform.parent.GetComponent<TweenScale>();
+		Run(1.1f);
+		Assert.False(tw.enabled);
+		h.onShowGapWithPrev(1, o, Color.red);
+		h.onShowGapWithNext(1.234f, o, new Color(0, 0, 1, .5f));
+		Assert.Equal("3 COR 1.23 ", T(h.posAfter, h.nameAfter, h.gapAfter, h.gapBefore));
+		Assert.Equal(new Color(0, 0, 1), h.colorAfter.color);
+		Assert.True(tw.enabled);
+		P<IRDSCarControllerAI>().racePosition = 6;
+		h.onShowGapWithNext(9, o, Color.red);
+		h.onShowGapWithPrev(.5f, o, Color.red);
+		Assert.Equal("1.23 0.50 COR 3", T(h.gapAfter, h.gapBefore, h.nameBefore, h.posBefore));
+	}
+
+	[Fact]
+	public void Job22_DrsCanEnableIcon()
+	{
+		Go();
+		Assert.Equal(h.drsOff, h.drsIcon.color);
+		h.onDrsCanBeEnabled();
+		Assert.Equal(Color.white, h.drsIcon.color);
+	}
+
+	[Fact]
+	public void Job23_RaceEndSavesStandingsAndLoadsResults()
+	{
+		Go(1).Green();
+		s.Lap(s.player);
+		Assert.Equal("Finish", h.playerLap.text);
+		Assert.Equal("0 1 2 3 4 5|2 1 1 1 1 1|01:00:00", J(Res()) + "|" + J(Res("lapsCompleted")) + "|" + Res("fastestLaps")[0]);
+		Assert.True(h.finalUI.activeSelf && h.positionObj[0].activeSelf);
+		Assert.False(h.rpmText.gameObject.activeInHierarchy);
+		Run(4.7f);
+		Assert.Equal("Race", Scene);
+		Run(.4f);
+		Assert.Equal("RaceResults", Scene);
+	}
+
+	[Fact]
+	public void Job23_PenaltiesReorderStandings()
+	{
+		try
+		{
+			Go(1, mode: 0, p: () => HandleGraphicsQuality.rivalsNumber = 8).Green();
+			h.penaltyAfterRace = true;
+			s.Lap(s.player);
+			Assert.Equal("1 2 3 4 5 0 6 7", J(Res("raceResultChamp")));
+		}
+		finally { HandleGraphicsQuality.rivalsNumber = 6; }
+		Go(1).Green();
+		P<IRDSCarControllerAI>().driveThroughPits = true;
+		s.Lap(s.player);
+		Assert.Equal("1 2 3 4 5 0", J(Res()));
+	}
+
+	[Fact]
+	public void Job23_QualiEndSavesTimeAndLoadsQualiResults()
+	{
+		Go(1, false).Green();
+		s.Lap(s.player);
+		Assert.Equal(60f, PlayerPrefs.GetFloat("qualiTime"), 3);
+		Assert.False(PlayerPrefs.HasKey("raceResult"));
+		Run(5.2f);
+		Assert.Equal("QualiResults", Scene);
+	}
+
+	[Fact]
+	public void Job23_LostWheelEndsRaceAsDnfOrAbortsQuali()
+	{
+		Go().Green();
+		h.wheelFlew[1] = true;
+		F();
+		Assert.Equal(Color.red, h.radFL.color);
+		Assert.Equal("1 2 3 4 5 0", J(Res()));
+		Assert.False(h.finalUI.activeSelf);
+		Run(5.2f);
+		Assert.Equal("RaceResults", Scene);
+		Go(race: false, mode: 0);
+		h.wheelFlew[2] = true;
+		Run(5.2f);
+		Assert.True(PlayerPrefs.HasKey("qualiTimeChamp"));
+		Assert.Equal("QualiResults", Scene);
+	}
+
+	[Fact]
+	public void Job24_MenuActions()
+	{
+		Go();
+		h.onPause();
+		h.toMainMenu();
+		F();
+		Assert.Equal(("MainMenu", "loadingScene", 1f), (MenuUIAnimator.sceneToLoad, Scene, Time.timeScale));
+		Assert.True(s.track == null);
+		SceneManager.LoadScene("Race");
+		h.ResetRace();
+		Assert.Equal(("Race", "loadingScene"), (MenuUIAnimator.sceneToLoad, Scene));
+		h.playerLap.text = "Lap 3/5";
+		h.onSubtractLap();
+		Assert.Equal("Lap 2/5", h.playerLap.text);
+	}
+
+	[Fact]
+	public void Job24_GiveUp()
+	{
+		Go();
+		h.onPause();
+		h.GiveUp();
+		Assert.Equal("1 2 3 4 5 0", J(Res()));
+		Assert.False(h.pauseUI.activeSelf);
+		Assert.Equal(1, Time.timeScale);
+		Go(mode: 3);
+		h.GiveUp();
+		Assert.Equal("TimeAttackResults", Scene);
+		Assert.False(PlayerPrefs.HasKey("raceResult"));
+		SceneManager.LoadScene("Race");
+		h.toMainMenu();
+		Assert.Equal("TimeAttackResults", Scene);
+	}
+
+	[Fact]
+	public void Job25_SteeringWheelDisplay()
+	{
+		Go();
+		var u = P<SteeringWheelUI>();
+		var d = P<IRDSDrivetrain>();
+		d.Rpm = 3500;
+		d.gear = 4;
+		F();
+		Assert.Equal("3500 3 --.--.--", J(u.rpmText.text, u.gearText.text, u.currentLap.text));
+		Assert.Equal(Enumerable.Range(0, 10).Select(i => i < 4), u.leds.Select(l => l.activeSelf));
+		s.Green();
+		Run(1);
+		Assert.Equal("00:01:10", u.currentLap.text);
+	}
+}

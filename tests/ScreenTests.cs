@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using IRDS.UI;
+using SA.Common.Pattern;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Sx;
+using B = UIButtonColor.State;
+using S = InvBaseItem.Slot;
+
+static class Sx
+{
+	public static GameObject N(string n, GameObject p = null, bool a = true) => RaceScene.Node(p, n, a);
+	public static T A<T>(string n, GameObject p = null) where T : Component => RaceScene.Add<T>(p, n);
+	public static void F(int n = 1, float s = .1f) { while (n-- > 0) EngineLoop.RunFrame(s); }
+	public static void V(Vector3 e, Vector3 a) => Assert.True(e == a, e + " != " + a);
+	public static string R(params float[] a) => string.Join(" ", a.Select(x => x.ToString("0.###", CultureInfo.InvariantCulture)));
+	public static string Log(Action a)
+	{
+		var o = Console.Out; var w = new StringWriter(); Console.SetOut(w);
+		try { a(); } finally { Console.SetOut(o); }
+		return w.ToString();
+	}
+	public static GameObject[] Tagged(string t) => GameObject.FindGameObjectsWithTag(t);
+}
+
+public class ScreenTests
+{
+	[Fact]
+	public void Job26_NeedleRotation()
+	{
+		Race.Fresh();
+		var t = N("n").transform;
+		t.localEulerAngles = new Vector3(10, 20, 0);
+		foreach (var (v, z) in new[] { (30f, 60f), (500f, 150f), (-9f, 30f) })
+		{
+			IRDSUIUtility.UpdateRotation(t, v, 120, 30, 150);
+			V(new Vector3(10, 20, z), t.localEulerAngles);
+		}
+	}
+
+	[Fact]
+	public void Job27_TouchSectorForwardsDownUpDrag()
+	{
+		Race.Fresh();
+		var h = N("t").AddComponent<IRDSUITouchSectorEventHandler>();
+		var got = "";
+		h.delegates = new();
+		foreach (var (id, s) in new[] { (EventTriggerType.PointerDown, "d"), (EventTriggerType.Drag, "g"), (EventTriggerType.PointerUp, "u"), (EventTriggerType.PointerDown, "D"), (EventTriggerType.PointerClick, "c") })
+		{
+			var e = new IRDSUITouchSectorEventHandler.Entry();
+			if (s != "c") e.eventID = id;
+			e.callback.AddListener(p => got += s);
+			h.delegates.Add(e);
+		}
+		var p = new PointerEventData();
+		h.OnPointerUp(p); h.OnDrag(p); h.OnPointerDown(p);
+		Assert.Equal("ugdD", got);
+	}
+
+	static HandleGraphicsQuality Gfx()
+	{
+		var g = N("q", null, false);
+		var q = g.AddComponent<HandleGraphicsQuality>();
+		q.lowBut = A<UIButton>("l"); q.midBut = A<UIButton>("m"); q.hiBut = A<UIButton>("h");
+		g.SetActive(true);
+		return q;
+	}
+
+	static void Gfx(HandleGraphicsQuality q, int lvl, int fps, int on)
+	{
+		Assert.Equal(lvl, QualitySettings.GetQualityLevel());
+		Assert.Equal(fps, Application.targetFrameRate);
+		Assert.Equal(on - 1, PlayerPrefs.GetInt("GraphicsLevel", 9));
+		Assert.Equal(new[] { on == 0, on == 1, on == 2 }, new[] { q.lowBut, q.midBut, q.hiBut }.Select(b => b.state == B.Normal));
+	}
+
+	[Fact]
+	public void Job28_GraphicsQualityButtons()
+	{
+		Race.Fresh();
+		var q = Gfx();
+		q.onSetLow(); Gfx(q, 2, 30, 0);
+		q.onSetMid(); Gfx(q, 4, 30, 1);
+		q.onSetHigh(); Gfx(q, 5, 60, 2);
+	}
+
+	[Fact]
+	public void Job28_SavedLevelReappliedByAwake()
+	{
+		foreach (var (lvl, fps, on) in new[] { (2, 30, 0), (4, 30, 1), (5, 60, 2) })
+		{
+			Race.Fresh();
+			PlayerPrefs.SetInt("GraphicsLevel", on - 1);
+			QualitySettings.SetQualityLevel(0); Application.targetFrameRate = -1;
+			Gfx(Gfx(), lvl, fps, on);
+		}
+		PlayerPrefs.SetInt("GraphicsLevel", 7);
+		QualitySettings.SetQualityLevel(0);
+		Gfx();
+		Assert.Equal(0, QualitySettings.GetQualityLevel());
+	}
+
+	static Statistics Garage(int car, int cls)
+	{
+		Race.Fresh();
+		A<UISprite>("CarClassBadge"); A<UILabel>("CarClassLabel");
+		var b = N("Btn"); b.tag = "colorButton"; b.transform.localPosition = new Vector3(10, 5, 0); A<UISprite>("Bg", b);
+		foreach (var n in "MaxTopSpeed TopSpeed UpgradeTopSpeed MaxAcceleration Acceleration UpgradeAcceleration MaxNitro Nitro UpgradeNitro".Split(' '))
+			A<UISlider>(n + "Background");
+		var s = A<Statistics>("Car");
+		s.carNo = car; s.carClass = cls;
+		s.maxMaxSpeed = 360; s.actualMaxSpeed = 200; s.maxAcceleration = 5000; s.actualAcceleration = 2500; s.maxNitro = 5000; s.actualNitro = 1000;
+		s.upgradeSpeedPrices = new int[4]; s.upgradeAccePrices = new int[5]; s.upgradeNitroPrices = new int[4];
+		s.LiveryMat = new Material((Shader)null); s.StripesMat = new Material((Shader)null);
+		s.paints = new[] { new Color(.8117647f, 0, 0), new Color(.1294118f, .5f, .5f), new Color(.09019608f, 0, 0), new Color(.5f, 0, 0) };
+		return s;
+	}
+
+	[Fact]
+	public void Job29_GarageLiveryClassUpgradesColours()
+	{
+		var s = Garage(11, 3);
+		PlayerPrefsX.SetFloatArray("11col", new[] { .8117647f, .2f, .3f, 1 });
+		PlayerPrefsX.SetIntArray("11up", new[] { 3, 1, 2 });
+		F();
+		Assert.Equal(new Color(.8117647f, .2f, .3f, 1), s.LiveryMat.color);
+		Assert.Equal(new Color(.1764706f, .1764706f, .1764706f, 1), s.StripesMat.color);
+		Assert.Equal("Y", s.carClassLabel.text);
+		Assert.Equal(new Color(178f / 255, 0, 196f / 255), s.carClassBadge.color);
+		// saved levels 3,1,2: two speed steps of 0.1, none for acceleration, one nitro step of 0.2
+		Assert.Equal("0.9 0.7 0.5 1 0.5 0.5 1 0.4 0.2", R(s.maxSpeedBar.value, s.currentSpeed.value, s.upgradeSpeed.value, s.maxAcceBar.value, s.currentAcce.value, s.upgradeAcce.value, s.maxNitroBar.value, s.currentNitro.value, s.upgradeNitro.value));
+		s.improveAcceleration();
+		Assert.Equal("0.6", R(s.currentAcce.value));
+		Assert.Equal(new[] { 3, 2, 2 }, PlayerPrefsX.GetIntArray("11up"));
+		s.onOpenColorButtons();
+		var bs = Tagged("colorButton");
+		Assert.Equal("10 130 250 370", R(bs.Select(b => b.transform.localPosition.x).ToArray()));
+		Assert.Equal(s.paints, bs.Select(b => b.GetComponentInChildren<UISprite>().color));
+		s.onChangeColor(1);
+		Assert.Equal(s.paints[1], s.LiveryMat.color);
+		Assert.Equal(new[] { .1294118f, .5f, .5f, 1 }, PlayerPrefsX.GetFloatArray("11col"));
+		Assert.Equal(new Color(.8823529f, .87058824f, .87058824f, 1), s.StripesMat.color);
+		s.onCloseColor(); F();
+		Assert.Single(Tagged("colorButton"));
+	}
+
+	[Fact]
+	public void Job29_NoSavesFirstUpgradeAndCar12Stripes()
+	{
+		var s = Garage(12, 0);
+		F();
+		Assert.Equal(Color.white, s.LiveryMat.color);
+		Assert.Equal("B", s.carClassLabel.text);
+		s.improveSpeed();
+		Assert.Equal("0.6", R(s.currentSpeed.value));
+		Assert.Equal(new[] { 2, 1, 1 }, PlayerPrefsX.GetIntArray("12up"));
+		s.onChangeColor(2);
+		var c = new Color(.8666667f, .8666667f, .8666667f, 1);
+		Assert.Equal(c, s.StripesMat.color);
+		s.onChangeColor(3);
+		Assert.Equal(c, s.StripesMat.color);
+		s = Garage(5, 0); F();
+		s.onChangeColor(2);
+		Assert.Equal(Color.white, s.StripesMat.color);
+	}
+
+	[Fact]
+	public void Job30_TrackLengthAndLapRecord()
+	{
+		Race.Fresh();
+		PlayerPrefs.SetFloat("2lap", 83.5f);
+		var ls = new[] { 2, 0 }.Select(n =>
+		{
+			var g = N("t" + n);
+			for (int i = 0; i < 3; i++) A<UILabel>("c" + i, g);
+			g.AddComponent<trackno>().tno = n;
+			return g.transform.GetChild(2).GetComponent<UILabel>();
+		}).ToArray();
+		F();
+		Assert.Equal("Length: 5412 m\nLap Record: 01:23:500", ls[0].text);
+		Assert.Equal("Length: 5278 m\nLap Record: --:--.---", ls[1].text);
+	}
+
+	static timeAttackHandler TimeAttack()
+	{
+		Race.Fresh();
+		MenuUIAnimator.trackNumber = 0;
+		var b = MenuUIAnimator.leaderboardsSt[0];
+		var gm = Singleton<GooglePlayManager>.Instance;
+		gm.AddScore(b, new GooglePlayerTemplate("a", "Ann"), 81000);
+		gm.AddScore(b, new GooglePlayerTemplate("b", "Bob"), 90250);
+		PlayerPrefs.SetFloat("0lap", 83.5f);
+		var h = A<timeAttackHandler>("h");
+		UILabel L() => A<UILabel>("l");
+		h.gpTitle = L(); h.myRank = L(); h.myBestLap = L(); h.myName = L();
+		h.classifTimes = Enumerable.Range(0, 9).Select(i => L()).ToArray();
+		h.classifAliases = Enumerable.Range(0, 9).Select(i => L()).ToArray();
+		return h;
+	}
+
+	static string Rows(timeAttackHandler h) => string.Join(",", h.classifTimes.Zip(h.classifAliases, (t, a) => t.text + a.text).Take(4));
+
+	[Fact]
+	public void Job31_TimeAttackResults()
+	{
+		var h = TimeAttack();
+		var t = N("3DTRACK");
+		F();
+		Assert.Equal("Time Attack results- Australian GP", h.gpTitle.text);
+		Assert.Equal(new[] { "2", "Player", "01:23:500" }, new[] { h.myRank.text, h.myName.text, h.myBestLap.text });
+		Assert.Equal("01:21:000Ann,01:23:500Player,01:30:250Bob,", Rows(h));
+		h.GoToMenu(); F();
+		Assert.Equal("MainMenu", MenuUIAnimator.sceneToLoad);
+		Assert.Equal("loadingScene", SceneManager.GetActiveScene().name);
+		Assert.True(t == null);
+	}
+
+	[Fact]
+	public void Job31_LeaderboardDisconnected()
+	{
+		var h = TimeAttack();
+		GooglePlayManager.signedIn = false;
+		try { F(); } finally { GooglePlayManager.signedIn = true; }
+		Assert.Equal(new[] { "NA", "Disconnected", "--:--.--" }, new[] { h.myRank.text, h.myName.text, h.myBestLap.text });
+		Assert.Equal(",,,", Rows(h));
+	}
+
+	[Fact]
+	public void Job32_LiteLockUntilUnlock()
+	{
+		Race.Fresh();
+		var w = new[] { "a", "b" }.Select(n => { var g = N(n); g.AddComponent<UISprite>(); g.AddComponent<BoxCollider>(); return g; }).ToArray();
+		var l = A<liteVersionLocker>("lock");
+		l.lockedInHere = w; l.leaderboardButton = N("lb"); l.unlockButton = N("un");
+		void Is(float a, bool on)
+		{
+			Assert.All(w, g => Assert.Equal(a, g.GetComponent<UIWidget>().alpha));
+			Assert.All(w, g => Assert.Equal(on, g.GetComponent<BoxCollider>().enabled));
+			Assert.Equal(on, l.leaderboardButton.activeSelf);
+		}
+		F(3);
+		Is(.6f, false);
+		Assert.True(l.unlockButton.activeSelf);
+		l.UnlockTheGame(); F(3);
+		Is(1, true);
+		Assert.False(l.unlockButton.activeSelf);
+		UnityEngine.Object.Instantiate(l.gameObject); F();
+		Is(.6f, false);
+	}
+
+	static InvBaseItem Item(S s, GameObject m = null) => new InvBaseItem { slot = s, minItemLevel = 4, maxItemLevel = 4, attachment = m };
+
+	[Fact]
+	public void Job33_EquipItemsById()
+	{
+		Race.Fresh();
+		var db = A<InvDatabase>("db");
+		db.items.AddRange(new[] { Item(S.Shield), Item(S.Weapon) });
+		var hero = N("hero");
+		var e = hero.AddComponent<EquipItems>();
+		e.itemIDs = new[] { 1, 7 };
+		var none = A<EquipItems>("none");
+		var log = Log(() => F());
+		var it = hero.GetComponent<InvEquipment>().GetItem(S.Weapon);
+		Assert.Same(db.items[1], it.baseItem);
+		Assert.Equal(4, it.itemLevel);
+		Assert.Null(hero.GetComponent<InvEquipment>().GetItem(S.Shield));
+		Assert.Contains("Can't resolve the item ID of 7", log);
+		Assert.Null(hero.GetComponent<EquipItems>());
+		Assert.Null(none.gameObject.GetComponent<EquipItems>());
+		Assert.Null(none.gameObject.GetComponent<InvEquipment>());
+	}
+
+	[Fact]
+	public void Job34_EquipRandomItemOnClick()
+	{
+		Race.Fresh();
+		A<InvDatabase>("db").items.Add(Item(S.Weapon));
+		var eq = A<InvEquipment>("hero");
+		var r = A<EquipRandomItem>("btn");
+		r.equipment = eq;
+		F();
+		r.SendMessage("OnClick");
+		var it = eq.GetItem(S.Weapon);
+		Assert.Equal(0, it.baseItemID);
+		Assert.Equal(4, it.itemLevel);
+	}
+
+	[Fact]
+	public void Job35_AttachItemModel()
+	{
+		Race.Fresh();
+		GameObject M(string n) { var m = N(n); Resources.Register(n, m); return m; }
+		var hero = N("hero");
+		hero.transform.position = new Vector3(1, 2, 3);
+		hero.transform.localScale = Vector3.one * 2;
+		var ap = A<InvAttachmentPoint>("hand", hero);
+		ap.slot = S.Weapon;
+		ap.transform.localPosition = Vector3.up;
+		var eq = hero.AddComponent<InvEquipment>();
+		InvBaseItem sword = Item(S.Weapon, M("Sword")), axe = Item(S.Weapon, M("Axe"));
+		eq.Equip(new InvGameItem(0, sword));
+		var c = ap.transform.GetChild(0);
+		Assert.Equal("Sword(Clone)", c.name);
+		V(new Vector3(1, 4, 3), c.position);
+		V(Vector3.one, c.localScale);
+		eq.Equip(new InvGameItem(0, sword)); F();
+		Assert.Same(c, ap.transform.GetChild(0));
+		eq.Equip(new InvGameItem(1, axe)); F();
+		Assert.Equal("Axe(Clone)", ap.transform.GetChild(0).name);
+		Assert.Equal(1, ap.transform.childCount);
+		eq.Replace(S.Weapon, null); F();
+		Assert.Equal(0, ap.transform.childCount);
+	}
+
+	[Fact]
+	public void Job36_SlotsPickUpAndDrop()
+	{
+		Race.Fresh();
+		UIItemSlot.draggedItem = null;
+		var eq = A<InvEquipment>("hero");
+		var st = A<UIItemStorage>("bag");
+		var es = A<UIEquipmentSlot>("es"); es.equipment = eq; es.slot = S.Weapon;
+		var ss = A<UIStorageSlot>("ss"); ss.storage = st; ss.slot = 1;
+		var none = A<UIStorageSlot>("none");
+		var sword = new InvGameItem(0, Item(S.Weapon));
+		st.Replace(1, sword);
+		try
+		{
+			ss.SendMessage("OnClick");
+			Assert.Same(sword, UIItemSlot.draggedItem);
+			Assert.Null(st.GetItem(1));
+			none.SendMessage("OnClick");
+			Assert.Same(sword, UIItemSlot.draggedItem);
+			es.SendMessage("OnClick");
+			Assert.Same(sword, eq.GetItem(S.Weapon));
+			Assert.Null(UIItemSlot.draggedItem);
+			es.SendMessage("OnClick");
+			Assert.Same(sword, UIItemSlot.draggedItem);
+			Assert.Null(eq.GetItem(S.Weapon));
+		}
+		finally { UIItemSlot.draggedItem = null; }
+	}
+}
