@@ -4,16 +4,16 @@ using Xunit;
 
 public class CarTests
 {
-	static readonly string[] Wh = { "WheelRL1", "WheelRR2", "WheelFR3", "WheelFL4" };
-	static void F(float t = .1f) => RaceScene.Run(t);
-	static T G<T>(Component c) where T : Component => c.GetComponent<T>();
-	static void At(Component c, Component t) { c.transform.position = t.transform.position; F(); }
+	static readonly string[] WheelNames = { "WheelRL1", "WheelRR2", "WheelFR3", "WheelFL4" };
+	static void Frames(float t = .1f) => RaceScene.Run(t);
+	static T Part<T>(Component c) where T : Component => c.GetComponent<T>();
+	static void MoveTo(Component c, Component t) { c.transform.position = t.transform.position; Frames(); }
 	static Transform Halo(Component c) => c.transform.Find("Body/MainBody/Center/F14T_RIGGED/F14TEXTERIOR_LOD0/HaloLods(Clone)");
-	static Material Mat(Component c, string p) => c.transform.Find(p).GetComponent<MeshRenderer>().sharedMaterial;
-	static Material Tyre(Component c, int i) => c.transform.Find(Wh[i] + "/Tire").GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
+	static Material MaterialAt(Component c, string p) => c.transform.Find(p).GetComponent<MeshRenderer>().sharedMaterial;
+	static Material Tyre(Component c, int i) => c.transform.Find(WheelNames[i] + "/Tire").GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
 	static float Lift(Component c, string w) => c.transform.Find(w).GetComponent<IRDSWing>().liftCoefficient;
-	static GameObject Dist(Component c) => c.transform.Find("HeatDistortion(Clone)").gameObject;
-	static void Temps(RaceScene s, params float[] t) { for (int i = 0; i < 4; i++) s.player.idsw[i].tyreTemp = t[i]; F(); }
+	static GameObject Distorter(Component c) => c.transform.Find("HeatDistortion(Clone)").gameObject;
+	static void Temps(RaceScene s, params float[] t) { for (int i = 0; i < 4; i++) s.player.idsw[i].tyreTemp = t[i]; Frames(); }
 
 	[Fact]
 	public void Job01_CarSetUpGivesTyresVentsAndAiTyres()
@@ -31,16 +31,16 @@ public class CarTests
 		for (int i = 0; i < 4; i++)
 		{
 			Assert.Same(m, Tyre(c, i));
-			Assert.Same(m, Mat(c, Wh[i] + "/CamberTransform/Tire/Tire_LOD1"));
+			Assert.Same(m, MaterialAt(c, WheelNames[i] + "/CamberTransform/Tire/Tire_LOD1"));
 		}
 		Assert.All(c.idsw, w => { Assert.Equal(4f, w.maxGrip); Assert.Equal(20000f, w.brakeFrictionTorque); w.grip = 3; });
 		Assert.Null(c.transform.Find("WheelFR3/Caliper/BrakeVentFR(Clone)"));
-		Assert.False(G<EngineAudio>(c).enabled);
+		Assert.False(Part<EngineAudio>(c).enabled);
 		// a spawned copy (wheels at grip 3, a LOD sibling on one tyre, which the scene lacks) gets the shader and grip 2
 		RaceScene.Add<MeshRenderer>(c.transform.Find("WheelRL1/Tire").gameObject, "L1").sharedMaterial = new Material((Shader)null);
 		var k = Object.Instantiate(c.gameObject);
-		Assert.Same(Resources.Load("tireShaderSimple"), Mat(k.transform, "WheelRL1/Tire/L1").shader);
-		F();
+		Assert.Same(Resources.Load("tireShaderSimple"), MaterialAt(k.transform, "WheelRL1/Tire/L1").shader);
+		Frames();
 		Assert.All(k.GetComponentsInChildren<IRDSWheel>(), w => Assert.Equal(2f, w.grip));
 	}
 
@@ -101,18 +101,18 @@ public class CarTests
 	{
 		var s = Race.Start(race: false);
 		var p = s.player;
-		var ar = G<IRDSAerodynamicResistance>(p);
-		var inp = G<IRDSCarControllInput>(p);
+		var ar = Part<IRDSAerodynamicResistance>(p);
+		var inp = Part<IRDSCarControllInput>(p);
 		inp.throttleInput = 1;
 		s.Pass(s.cars[1], s.drsZone);
 		Assert.True(s.drsZone.gameObject.activeSelf);
 		s.Pass(p, s.drsZone);
 		Assert.False(s.drsZone.gameObject.activeSelf);
-		F(.3f);
+		Frames(.3f);
 		Assert.Equal(Vector3.zero, ar.coefficients);
 		Assert.Equal(new Color(241f / 255, 1, 0), s.hud.drsIcon.color);
 		inp.throttleInput = 0;
-		F();
+		Frames();
 		Assert.Equal(new Vector3(.5f, .8f, .3f), ar.coefficients);
 		Assert.Equal(new Color(68f / 255, 68f / 255, 68f / 255), s.hud.drsIcon.color);
 	}
@@ -125,14 +125,14 @@ public class CarTests
 		Assert.False(z.transform.parent.gameObject.activeSelf);
 		z.transform.parent.gameObject.SetActive(true);
 		z.tag = "drsZoneQuali";
-		var ar = G<IRDSAerodynamicResistance>(s.player);
-		var inp = G<IRDSCarControllInput>(s.player);
+		var ar = Part<IRDSAerodynamicResistance>(s.player);
+		var inp = Part<IRDSCarControllInput>(s.player);
 		inp.throttleInput = 1;
 		s.Pass(s.player, z);
 		Assert.True(z.gameObject.activeSelf);
 		Assert.Equal(Vector3.zero, ar.coefficients);
 		inp.brake = .5f;
-		F();
+		Frames();
 		Assert.Equal(new Vector3(.5f, .8f, .3f), ar.coefficients);
 	}
 
@@ -141,33 +141,33 @@ public class CarTests
 	{
 		var s = Race.Start(prefs: () => autoBrakeLogic.autoBrakeEnabled = true);
 		var p = s.player;
-		var inp = G<IRDSCarControllInput>(p);
-		var dt = G<IRDSDrivetrain>(p);
-		var rb = G<Rigidbody>(p);
+		var inp = Part<IRDSCarControllInput>(p);
+		var dt = Part<IRDSDrivetrain>(p);
+		var rb = Part<Rigidbody>(p);
 		Assert.Equal(1f, inp.steerHelpFactor);
 		rb.velocity = new Vector3(0, 0, 28);
-		At(p, s.brakeZone);
+		MoveTo(p, s.brakeZone);
 		Assert.True(autoBrakeLogic.isAutoBraking);
 		Assert.Equal(.8f, inp.ABSSlip);
 		Assert.Equal(new[] { 9000f, 9000f, 13000f, 13000f }, System.Array.ConvertAll(p.idsw, w => w.brakeFrictionTorque));
 		dt.throttle = dt.throttleInput = 1;
-		F();
+		Frames();
 		Assert.Equal(0f, dt.throttle + dt.throttleInput);
 		Assert.Equal(.2f, inp.brake);
 		rb.velocity = new Vector3(0, 0, 26);
 		dt.throttle = 1;
-		F();
+		Frames();
 		Assert.Equal(1f, dt.throttle);
-		At(p, s.lapHalf);
+		MoveTo(p, s.lapHalf);
 		Assert.False(autoBrakeLogic.isAutoBraking);
 		Assert.Equal(.7f, inp.ABSSlip);
 		Assert.Equal(new[] { 4000f, 4000f, 15000f, 15000f }, System.Array.ConvertAll(p.idsw, w => w.brakeFrictionTorque));
-		F();
+		Frames();
 		Assert.Equal(1f, dt.throttle);
 		// an "80" zone caps at 22
 		s.brakeZone.tag = "80";
-		At(p, s.brakeZone);
-		F();
+		MoveTo(p, s.brakeZone);
+		Frames();
 		Assert.Equal(0f, dt.throttle);
 	}
 
@@ -176,21 +176,21 @@ public class CarTests
 	{
 		var s = Race.Start();
 		var p = s.player;
-		var dt = G<IRDSDrivetrain>(p);
-		var inp = G<IRDSCarControllInput>(p);
-		G<Rigidbody>(p).velocity = new Vector3(0, 0, 40);
+		var dt = Part<IRDSDrivetrain>(p);
+		var inp = Part<IRDSCarControllInput>(p);
+		Part<Rigidbody>(p).velocity = new Vector3(0, 0, 40);
 		dt.throttle = 1;
-		At(p, s.brakeZone);
-		F();
+		MoveTo(p, s.brakeZone);
+		Frames();
 		Assert.Equal(1f, dt.throttle);
 		Assert.False(autoBrakeLogic.isAutoBraking);
 		Assert.Equal(0f, inp.ABSSlip);
 		Assert.All(p.idsw, w => Assert.Equal(10000f, w.brakeFrictionTorque));
 		autoBrakeLogic.autoBrakeEnabled = true;
-		F();
+		Frames();
 		Assert.Equal(1f, inp.steerHelpFactor);
 		autoBrakeLogic.autoBrakeEnabled = false;
-		F();
+		Frames();
 		Assert.Equal(.01f, inp.steerHelpFactor);
 	}
 
@@ -200,32 +200,32 @@ public class CarTests
 		var s = Race.Start();
 		var p = s.player;
 		var h = s.hud;
-		var d = G<damageLogic>(p);
-		var rb = G<Rigidbody>(p);
-		var fl = G<IRDSWheel>(d.wheelFL.transform);
+		var d = Part<damageLogic>(p);
+		var rb = Part<Rigidbody>(p);
+		var fl = Part<IRDSWheel>(d.wheelFL.transform);
 		d.frontWingDamage = d.rearWingDamage = .5f;
 		s.Pass(p, s.pitEntrance);
 		Assert.True(h.pitWindow.activeSelf);
 		p.setTireRange("TireHard");
 		fl.onGround = false;
 		rb.constraints = RigidbodyConstraints.FreezeAll;
-		F();
+		Frames();
 		fl.onGround = true;
-		F();
+		Frames();
 		Assert.True(h.pitWindow.activeSelf);
 		Assert.Equal(.5f, d.rearWingDamage);
 		rb.constraints = RigidbodyConstraints.None;
-		F();
+		Frames();
 		Assert.False(h.pitWindow.activeSelf);
 		Assert.Equal(0f, d.frontWingDamage + d.rearWingDamage);
-		foreach (var w in Wh) Assert.Equal("TireHard", p.transform.Find(w + "/CamberTransform/Tire").GetChild(0).GetComponent<MeshRenderer>().sharedMaterial.name);
+		foreach (var w in WheelNames) Assert.Equal("TireHard", p.transform.Find(w + "/CamberTransform/Tire").GetChild(0).GetComponent<MeshRenderer>().sharedMaterial.name);
 		Assert.All(p.idsw, w => { Assert.Equal(1.8f, w.maxGrip); Assert.Equal(1.8f, w.grip); });
 		var a = h.alreadySaid;
 		a[0] = a[1] = a[3] = true;
 		s.Pass(p, s.pitExit);
 		Assert.Equal(new[] { false, false, false, true }, a);
 		Assert.Equal(AnimationOrTween.Direction.Reverse, s.driveThrough.direction);
-		var ai = G<IRDSCarControllerAI>(p);
+		var ai = Part<IRDSCarControllerAI>(p);
 		ai.driveThroughPits = a[0] = true;
 		s.Pass(p, s.pitExit);
 		Assert.False(ai.driveThroughPits);
@@ -238,12 +238,12 @@ public class CarTests
 		var s = Race.Start();
 		for (int i = 1; i < 3; i++)
 		{
-			G<IRDSCarControllerAI>(s.cars[i]).SetLap(i + 1);
+			Part<IRDSCarControllerAI>(s.cars[i]).SetLap(i + 1);
 			s.Pass(s.cars[i], s.sectorOne);
 		}
-		Assert.True(G<IRDSCarControllInput>(s.cars[1]).goPits);
+		Assert.True(Part<IRDSCarControllInput>(s.cars[1]).goPits);
 		Assert.False(s.cars[1].goPit);
-		Assert.False(G<IRDSCarControllInput>(s.cars[2]).goPits);
+		Assert.False(Part<IRDSCarControllInput>(s.cars[2]).goPits);
 	}
 
 	[Fact]
@@ -251,14 +251,14 @@ public class CarTests
 	{
 		var s = Race.Start(5).Green();
 		var p = s.player;
-		var ai = G<IRDSCarControllerAI>(p);
-		F(59);
+		var ai = Part<IRDSCarControllerAI>(p);
+		Frames(59);
 		s.Pass(p, s.lapLine);
 		Assert.Equal(1, ai.GetLap());
 		s.Pass(p, s.sectorOne);
 		s.Pass(p, s.lapLine);
 		Assert.Equal("Lap 2/5", s.hud.playerLap.text);
-		F(59);
+		Frames(59);
 		s.Pass(p, s.lapHalf);
 		s.Pass(p, s.lapLine);
 		Assert.Equal(3, ai.GetLap());
@@ -275,15 +275,15 @@ public class CarTests
 	public void Job07_WrongWayBannerCountsDownAndClears()
 	{
 		var s = Race.Start();
-		var ai = G<IRDSCarControllerAI>(s.player);
+		var ai = Part<IRDSCarControllerAI>(s.player);
 		ai.wrongWay = true;
-		F(1.9f);
+		Frames(1.9f);
 		Assert.False(s.hud.wwayOb.activeSelf);
-		F(2.7f);
+		Frames(2.7f);
 		Assert.True(s.hud.wwayOb.activeSelf);
 		Assert.Equal("WRONG WAY!\nDisqualified in 7", s.hud.wwayOb.GetComponentInChildren<UILabel>().text);
 		ai.wrongWay = false;
-		F();
+		Frames();
 		Assert.False(s.hud.wwayOb.activeSelf);
 	}
 
@@ -291,19 +291,19 @@ public class CarTests
 	public void WrongWayDisqualifiesAfter12sAsDnf()
 	{
 		var s = Race.Start();
-		var ai = G<IRDSCarControllerAI>(s.player);
+		var ai = Part<IRDSCarControllerAI>(s.player);
 		ai.wrongWay = true;
-		F(5);
+		Frames(5);
 		ai.wrongWay = false;
-		F();
+		Frames();
 		ai.wrongWay = true;
-		F(11.8f);
+		Frames(11.8f);
 		Assert.False(PlayerPrefs.HasKey("raceResult"));
-		F(.4f);
+		Frames(.4f);
 		Assert.Equal(new[] { "1", "2", "3", "4", "5", "0" }, PlayerPrefsX.GetStringArray("raceResult"));
-		F(4.6f);
+		Frames(4.6f);
 		Assert.NotEqual("RaceResults", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-		F(.7f);
+		Frames(.7f);
 		Assert.Equal("RaceResults", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 
@@ -312,7 +312,7 @@ public class CarTests
 	{
 		var s = Race.Start();
 		var c = s.cars[1];
-		var ai = G<IRDSCarControllerAI>(c);
+		var ai = Part<IRDSCarControllerAI>(c);
 		ai.LOOKAHEAD_FACTOR = .8f;
 		s.Pass(c, s.lookAheadIn);
 		Assert.Equal(.3f, ai.LOOKAHEAD_FACTOR);
@@ -327,10 +327,10 @@ public class CarTests
 		var p = s.player;
 		foreach (var w in p.idsw) w.currentMaterial = new PhysicMaterial("sandGrass");
 		// checkTerrain runs every 10th FixedUpdate, one wheel per call: 81 steps give each wheel 2 visits
-		F(8);
+		Frames(8);
 		for (int i = 0; i < 4; i++) Assert.Equal(.1f, Tyre(p, i).color.a, 4);
 		for (int i = 0; i < 4; i++) p.idsw[i].currentMaterial = i < 2 ? new PhysicMaterial("asphalt") : null;
-		F(4);
+		Frames(4);
 		for (int i = 0; i < 4; i++) Assert.Equal(.09f, Tyre(p, i).color.a, 4);
 	}
 
@@ -338,27 +338,27 @@ public class CarTests
 	public void Job10_HeatDistortionShownOnlyAtLowSpeed()
 	{
 		var s = Race.Start(prefs: () => PlayerPrefs.SetInt("GraphicsLevel", 1));
-		var rb = G<Rigidbody>(s.player);
-		Assert.True(Dist(s.player).activeSelf);
+		var rb = Part<Rigidbody>(s.player);
+		Assert.True(Distorter(s.player).activeSelf);
 		rb.velocity = new Vector3(0, 0, 5.1f);
-		F();
-		Assert.False(Dist(s.player).activeSelf);
+		Frames();
+		Assert.False(Distorter(s.player).activeSelf);
 		rb.velocity = new Vector3(0, 0, 5);
-		F();
-		Assert.True(Dist(s.player).activeSelf);
+		Frames();
+		Assert.True(Distorter(s.player).activeSelf);
 		var c = s.cars[1];
-		G<Rigidbody>(c).velocity = new Vector3(0, 0, 6);
-		F();
-		G<Rigidbody>(c).velocity = Vector3.zero;
-		F();
-		Assert.False(Dist(c).activeSelf);
+		Part<Rigidbody>(c).velocity = new Vector3(0, 0, 6);
+		Frames();
+		Part<Rigidbody>(c).velocity = Vector3.zero;
+		Frames();
+		Assert.False(Distorter(c).activeSelf);
 	}
 
 	[Fact]
 	public void HeatDistortionHiddenWithLowGraphics()
 	{
 		var s = Race.Start();
-		F();
-		Assert.False(Dist(s.player).activeSelf);
+		Frames();
+		Assert.False(Distorter(s.player).activeSelf);
 	}
 }

@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Sx;
+using static SmallScene;
 
 public class EditorTests
 {
@@ -9,14 +9,14 @@ public class EditorTests
 	public void Job37_AddMapRadarToRaceUI()
 	{
 		var s = Race.Start();
-		var m = A<AddMapTexture>("ed");
+		var m = Add<AddMapTexture>("ed");
 		m.addMaptexture = true;
-		F(3);
+		Frames(3);
 		Assert.False(m.addMaptexture);
 		Assert.Single(Object.FindObjectsOfType<createTrackMap>());
 		var ui = s.uiRoot.transform.Find("inRaceUI");
 		var r = ui.Find("mapRadar");
-		V(new Vector3(-165, 330, 0), r.localPosition);
+		AssertNear(new Vector3(-165, 330, 0), r.localPosition);
 		var t = r.GetComponent<UITexture>();
 		Assert.Same(ui.Find("LastLapBg"), t.leftAnchor.target);
 		Assert.Equal(new[] { -110f, -20, 0, 1 }, new[] { t.leftAnchor.absolute, t.rightAnchor.absolute, t.bottomAnchor.absolute, t.topAnchor.relative });
@@ -34,13 +34,13 @@ public class EditorTests
 	public void Job38_LodFadeWidth()
 	{
 		Race.Fresh();
-		var g = N("lod");
+		var g = Node("lod");
 		var grp = g.AddComponent<LODGroup>();
 		grp.SetLODs(new[] { new LOD(.5f, null), new LOD(.1f, null) });
 		var m = g.AddComponent<LODEditorModifier>();
-		F();
+		Frames();
 		Assert.Equal(0, grp.GetLODs()[1].fadeTransitionWidth);
-		m.transHeight = 1; F();
+		m.transHeight = 1; Frames();
 		var l = grp.GetLODs();
 		Assert.Equal(new[] { 0, .98f, .1f }, new[] { l[0].fadeTransitionWidth, l[1].fadeTransitionWidth, l[1].screenRelativeTransitionHeight });
 	}
@@ -48,27 +48,27 @@ public class EditorTests
 	static void Rot(Vector3 e, Transform t)
 	{
 		var q = Quaternion.Euler(e);
-		V(q * Vector3.forward, t.rotation * Vector3.forward);
-		V(q * Vector3.up, t.rotation * Vector3.up);
+		AssertNear(q * Vector3.forward, t.rotation * Vector3.forward);
+		AssertNear(q * Vector3.up, t.rotation * Vector3.up);
 	}
 
 	[Fact]
 	public void Job39_BuildingsFaceCentreNightMaterial()
 	{
 		Race.Fresh();
-		var m = A<MakeGameObjectsLookAt>("centre");
+		var m = Add<MakeGameObjectsLookAt>("centre");
 		Transform P(string n, Vector3 at, string tag = "palazzi")
 		{
-			var t = N(n).transform; t.position = at; t.tag = tag;
+			var t = Node(n).transform; t.position = at; t.tag = tag;
 			return t;
 		}
 		Transform a = P("Pal01", new Vector3(0, 0, 10)), b = P("Pal04", new Vector3(10, 0, 0)), c = P("Other", Vector3.one, "Untagged");
 		Material tex2 = new Material((Shader)null) { name = "Tex_2" }, tex1 = new Material((Shader)null) { name = "Tex_1" };
 		m.dubaiNight = new Material((Shader)null);
-		MeshRenderer r1 = A<MeshRenderer>("r1"), r2 = A<MeshRenderer>("r2");
+		MeshRenderer r1 = Add<MeshRenderer>("r1"), r2 = Add<MeshRenderer>("r2");
 		r1.sharedMaterial = tex2; r2.sharedMaterial = tex1;
-		F();
-		m.done = m.cmat = true; F();
+		Frames();
+		m.done = m.cmat = true; Frames();
 		Assert.False(m.done || m.cmat);
 		// facing the centre: yaw 180 (+180 -> 0) for Pal01, yaw 270 (-90 -> 180) for Pal04
 		Rot(new Vector3(-90, 0, 0), a);
@@ -83,8 +83,8 @@ public class EditorTests
 		Race.Fresh();
 		Application.loadedLevel = level;
 		PlayerPrefs.SetInt("graphics", gfx);
-		var b = N("Bush"); b.tag = "b"; Resources.Register("b", b);
-		var f = N("F", null, false);
+		var b = Node("Bush"); b.tag = "b"; Resources.Register("b", b);
+		var f = Node("F", null, false);
 		f.transform.position = Vector3.up;
 		f.AddComponent<BoxCollider>().size = new Vector3(10, 2, 10);
 		p = f.AddComponent<PopulateField>();
@@ -128,10 +128,10 @@ public class EditorTests
 
 	static Transform Track(int n, float gap, float yaw)
 	{
-		var c = N("TrackCenter", N("IRDSManager"));
+		var c = Node("TrackCenter", Node("IRDSManager"));
 		for (int i = 0; i < n; i++)
 		{
-			var t = N("W" + i, c).transform;
+			var t = Node("W" + i, c).transform;
 			t.position = new Vector3(0, 0, gap * i);
 			t.eulerAngles = new Vector3(0, yaw * i, 0);
 		}
@@ -143,33 +143,33 @@ public class EditorTests
 	{
 		Race.Fresh();
 		Track(3, 50, 30);
-		var tr = N("3DTRACK").transform;
-		foreach (var n in new[] { "AlaDeploy", "AlaDetection" }) Resources.Register(n, N(n));
-		var par = N("P");
+		var tr = Node("3DTRACK").transform;
+		foreach (var n in new[] { "AlaDeploy", "AlaDetection" }) Resources.Register(n, Node(n));
+		var par = Node("P");
 		par.transform.localScale = Vector3.one * 2;
 		sectorEditorPlacement M(Vector3 at, GameObject p = null)
 		{
-			var e = A<sectorEditorPlacement>("m", p);
+			var e = Add<sectorEditorPlacement>("m", p);
 			e.transform.position = at;
 			return e;
 		}
 		sectorEditorPlacement a = M(new Vector3(3, 0, 48)), b = M(new Vector3(0, 0, 99)), c = M(new Vector3(1, 0, 101), par), d = M(new Vector3(0, 0, 49));
 		a.setAndOrient = b.setOnStart = c.setAndOrientDRSDeploy = d.setAndOrientDRSDetect = true;
 		Transform[] ts = { a.transform, b.transform, c.transform, d.transform };
-		F();
+		Frames();
 		Assert.All(ts, t => Assert.Null(t.GetComponent<sectorEditorPlacement>()));
 		float[] z = { 50, 0, 100, 50 }, yaw = { 120, 90, 150, 30 };
 		for (int i = 0; i < 4; i++)
 		{
-			V(new Vector3(0, 0, z[i]), ts[i].position);
+			AssertNear(new Vector3(0, 0, z[i]), ts[i].position);
 			Assert.Equal(yaw[i], ts[i].eulerAngles.y, 2);
 		}
 		Assert.Same(par.transform, ts[2].parent);
-		V(new Vector3(2, 18, 30), ts[2].lossyScale);
+		AssertNear(new Vector3(2, 18, 30), ts[2].lossyScale);
 		var dep = tr.Find("AlaDeploy(Clone)");
 		var det = tr.Find("AlaDetection(Clone)");
-		V(new Vector3(0, 0, 100), dep.position);
-		V(new Vector3(0, 0, 50), det.position);
+		AssertNear(new Vector3(0, 0, 100), dep.position);
+		AssertNear(new Vector3(0, 0, 50), det.position);
 		Assert.Equal(240, dep.eulerAngles.y, 2);
 		Assert.Equal(210, det.eulerAngles.y, 2);
 	}
@@ -178,14 +178,14 @@ public class EditorTests
 	public void Job42_LightPolesAlongTrack()
 	{
 		Race.Fresh();
-		Resources.Register("LightPole", N("LightPole"));
+		Resources.Register("LightPole", Node("LightPole"));
 		Track(12, 6, 0);
-		var t = A<turnTowardTrack>("tt");
+		var t = Add<turnTowardTrack>("tt");
 		t.turn = true;
-		F();
+		Frames();
 		// every second point, each pole 13 to the side and more than 20 from the point after the last pole
 		var ps = Object.FindObjectsOfType<Transform>().Where(x => x.name == "LightPole(Clone)").ToArray();
-		Assert.Equal("13 0 0,13 0 24,13 0 48", string.Join(",", ps.Select(x => R(x.position.x, x.position.y, x.position.z))));
+		Assert.Equal("13 0 0,13 0 24,13 0 48", string.Join(",", ps.Select(x => Floats(x.position.x, x.position.y, x.position.z))));
 		Assert.All(ps, x => Assert.Null(x.parent));
 		Assert.Null(t.gameObject.GetComponent<turnTowardTrack>());
 	}
@@ -194,41 +194,41 @@ public class EditorTests
 	public void Job43_UvTools()
 	{
 		Race.Fresh();
-		var g = N("uv");
+		var g = Node("uv");
 		g.transform.position = new Vector3(0, 10, 0);
 		var vs = Enumerable.Range(0, 104).Select(i => new Vector3(i == 4 ? 3 : i, 0, 0)).ToArray();
 		var uv = Enumerable.Range(0, 104).Select(i => new Vector2(new[] { .2f, .5f, .8f }[i % 3], i % 2)).ToArray();
 		var f = g.AddComponent<MeshFilter>();
 		f.sharedMesh = new Mesh { vertices = vs, uv = uv };
 		var e = g.AddComponent<uvTwoEdit>();
-		F();
+		Frames();
 		e.check = true;
-		var log = Log(() => F());
+		var log = Log(() => Frames());
 		Assert.Equal(string.Concat(uv.Select(u => u.x + " " + u.y + "\n")), log);
-		e.initialUVValue = .1f; e.finalUVValue = .9f; e.alterUV = true; F();
+		e.initialUVValue = .1f; e.finalUVValue = .9f; e.alterUV = true; Frames();
 		Assert.Equal(uv.Select(u => u.x < .5f ? .1f : u.x > .5f ? .9f : .5f), f.sharedMesh.uv.Select(u => u.x));
-		e.resettingUV = true; F();
+		e.resettingUV = true; Frames();
 		Assert.Equal(uv, f.sharedMesh.uv);
-		e.drawTInfos = true; F();
+		e.drawTInfos = true; Frames();
 		var tm = Object.FindObjectsOfType<TextMesh>();
 		Assert.Equal(100, tm.Length);
 		var t5 = tm.Single(x => x.text == "5, 1");
-		V(new Vector3(5, 10, 0), t5.transform.position);
-		e.alterUVTwo = true; F();
+		AssertNear(new Vector3(5, 10, 0), t5.transform.position);
+		e.alterUVTwo = true; Frames();
 		var mk = Object.FindObjectsOfType<Transform>().Where(x => x.localScale == Vector3.one * .1f).ToArray();
-		V(new Vector3(3, 10, 0), Assert.Single(mk).position);
+		AssertNear(new Vector3(3, 10, 0), Assert.Single(mk).position);
 	}
 
 	[Fact]
 	public void Job44_SmoothFollowDistanceToCarCamera()
 	{
 		Race.Fresh();
-		var g = N("cam");
+		var g = Node("cam");
 		var c = g.AddComponent<IRDSCarCamera>();
 		var s = g.AddComponent<SmoothFollow>();
 		s.distance = 7.5f;
-		F();
-		s.distance = 3; F();
+		Frames();
+		s.distance = 3; Frames();
 		Assert.Equal(7.5f, c.distance);
 	}
 
@@ -236,23 +236,23 @@ public class EditorTests
 	public void Job45_EngineLayersTuned()
 	{
 		Race.Fresh();
-		var d = A<audioDebugger>("a");
+		var d = Add<audioDebugger>("a");
 		AudioClip C() => AudioClip.Create("c", 100, 1, 100, false);
 		d.lowClip = C(); d.midClip = C(); d.highClip = C();
 		d.lowPitch = .5f; d.lowVol = .2f; d.midPitch = 1; d.midVol = .4f; d.highPitch = 2; d.highVol = .6f;
-		F(2, 1);
-		d.midVol = .9f; F();
+		Frames(2, 1);
+		d.midVol = .9f; Frames();
 		var s = d.GetComponentsInChildren<AudioSource>();
 		Assert.Equal(new[] { d.lowClip, d.midClip, d.highClip }, s.Select(x => x.clip));
 		Assert.All(s, x => Assert.True(x.isPlaying && x.loop));
-		Assert.Equal("0.5 1 2 0.2 0.9 0.6", R(s.Select(x => x.pitch).Concat(s.Select(x => x.volume)).ToArray()));
+		Assert.Equal("0.5 1 2 0.2 0.9 0.6", Floats(s.Select(x => x.pitch).Concat(s.Select(x => x.volume)).ToArray()));
 	}
 
 	[Fact]
 	public void Job46_ScoreboardStartsAsleep()
 	{
 		Race.Fresh();
-		var g = N("tab", null, false);
+		var g = Node("tab", null, false);
 		var rb = g.AddComponent<Rigidbody>();
 		g.AddComponent<tabelloneSleeps>();
 		Assert.False(rb.IsSleeping());
@@ -264,19 +264,19 @@ public class EditorTests
 	public void Job47_TriggerLogsTag()
 	{
 		Race.Fresh();
-		var t = N("trig");
+		var t = Node("trig");
 		t.AddComponent<BoxCollider>().isTrigger = true;
 		t.AddComponent<EVP.SwitchCarTutOne>();
-		var car = N("car");
+		var car = Node("car");
 		car.tag = "Player";
 		car.AddComponent<BoxCollider>();
 		car.AddComponent<Rigidbody>();
 		car.transform.position = Vector3.forward * 5;
 		var log = Log(() =>
 		{
-			F();
+			Frames();
 			car.transform.position = Vector3.zero;
-			F(3);
+			Frames(3);
 		});
 		Assert.Equal("Player", log.Trim());
 	}

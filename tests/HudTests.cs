@@ -9,49 +9,49 @@ public class HudTests
 {
 	RaceScene s;
 	odometerHandler h;
-	static readonly string[] Wn = { "WheelFL4", "WheelFR3", "WheelRL1", "WheelRR2" };
+	static readonly string[] WheelNames = { "WheelFL4", "WheelFR3", "WheelRL1", "WheelRR2" };
 
-	RaceScene Go(int laps = 3, bool race = true, int mode = 1, System.Action p = null)
+	RaceScene StartRace(int laps = 3, bool race = true, int mode = 1, System.Action p = null)
 	{
 		s = Race.Start(laps, "TireSoft", race, mode, p);
 		h = s.hud;
 		SceneManager.LoadScene("Race");
 		return s;
 	}
-	T P<T>() where T : Component => s.player.GetComponent<T>();
-	IRDSWheel W(string n) => s.player.transform.Find(n).GetComponent<IRDSWheel>();
-	GameObject Drs => s.drsZone.transform.parent.gameObject;
+	T OnPlayer<T>() where T : Component => s.player.GetComponent<T>();
+	IRDSWheel Wheel(string n) => s.player.transform.Find(n).GetComponent<IRDSWheel>();
+	GameObject DrsDetector => s.drsZone.transform.parent.gameObject;
 	AudioSource Radio => h.GetComponent<AudioSource>();
-	static void F() => EngineLoop.RunFrame(.1f);
+	static void Frame() => EngineLoop.RunFrame(.1f);
 	static void Run(float t) => RaceScene.Run(t);
 	static string Scene => SceneManager.GetActiveScene().name;
-	static string J(params string[] a) => string.Join(" ", a);
-	static string T(params UILabel[] l) => J(l.Select(x => x.text).ToArray());
-	static string[] Res(string k = "raceResult") => PlayerPrefsX.GetStringArray(k);
-	static void Col(float r, float g, UIWidget w)
+	static string Join(params string[] a) => string.Join(" ", a);
+	static string Texts(params UILabel[] l) => Join(l.Select(x => x.text).ToArray());
+	static string[] Results(string k = "raceResult") => PlayerPrefsX.GetStringArray(k);
+	static void AssertColour(float r, float g, UIWidget w)
 	{
 		Assert.Equal(r, w.color.r, 2);
 		Assert.Equal(g, w.color.g, 2);
 	}
 	void Tyres(params float[] t)
 	{
-		for (int i = 0; i < t.Length; i++) W(Wn[i]).tyreTemp = t[i];
-		F();
+		for (int i = 0; i < t.Length; i++) Wheel(WheelNames[i]).tyreTemp = t[i];
+		Frame();
 	}
 
 	[Fact]
 	public void Job11_StartSetsUpTheHud()
 	{
-		Go();
-		Assert.Equal("~4 Laps ~7 Laps ~10 Laps ~15 Laps ~30 Laps", T(s.pitLabels));
+		StartRace();
+		Assert.Equal("~4 Laps ~7 Laps ~10 Laps ~15 Laps ~30 Laps", Texts(s.pitLabels));
 		// issue 7 mend 2: the first Update finds the wheels and colours them
-		foreach (var w in new[] { h.radFL, h.radFR, h.radRL, h.radRR }) Col(0, 1, w);
-		Assert.False(Drs.activeSelf);
-		var c = P<IRDSPlayerControls>();
+		foreach (var w in new[] { h.radFL, h.radFR, h.radRL, h.radRR }) AssertColour(0, 1, w);
+		Assert.False(DrsDetector.activeSelf);
+		var c = OnPlayer<IRDSPlayerControls>();
 		Assert.Equal(IRDSPlayerControls.ControlType.mobile, c.controlType);
 		Assert.Equal((1, 1), (c.mobileControlSelected, c.initializedControl));
 		var lay = h.touchCont.transform.parent;
-		Assert.Equal("False True False", J(Enumerable.Range(0, 3).Select(i => lay.GetChild(i).gameObject.activeSelf.ToString()).ToArray()));
+		Assert.Equal("False True False", Join(Enumerable.Range(0, 3).Select(i => lay.GetChild(i).gameObject.activeSelf.ToString()).ToArray()));
 		Assert.True(AndroidAdMob.Client.interstitialReady);
 		Assert.Equal("ca-app-pub-0000000000000000/0000000000", AndroidAdMob.Client.unitId);
 		Assert.True(h.semaforo.activeSelf);
@@ -66,23 +66,23 @@ public class HudTests
 	[Fact]
 	public void Job11_PitLabelsAndTyreRangeByLapCount()
 	{
-		Go(5);
-		Assert.Equal("~8 Laps ~15 Laps ~25 Laps ~30 Laps ~40 Laps", T(s.pitLabels));
+		StartRace(5);
+		Assert.Equal("~8 Laps ~15 Laps ~25 Laps ~30 Laps ~40 Laps", Texts(s.pitLabels));
 		Tyres(.70675f); // half of Soft's five-lap range 0.275 * 5 + 0.0385, scaled once
-		Col(1, 1, h.radFL);
-		Go(p: () => PlayerPrefs.DeleteKey("Laps"));
-		Assert.Equal("~4 Laps ~7 Laps ~10 Laps ~15 Laps ~30 Laps", T(s.pitLabels));
+		AssertColour(1, 1, h.radFL);
+		StartRace(p: () => PlayerPrefs.DeleteKey("Laps"));
+		Assert.Equal("~4 Laps ~7 Laps ~10 Laps ~15 Laps ~30 Laps", Texts(s.pitLabels));
 		Tyres(.29425f); // half of 0.275 * 2 + 0.0385
-		Col(1, 1, h.radFL);
+		AssertColour(1, 1, h.radFL);
 	}
 
 	[Fact]
 	public void Job11_QualiStart()
 	{
-		Go(race: false);
+		StartRace(race: false);
 		Assert.Equal("_", h.playerPosition.text);
 		Assert.True(s.drsZone.gameObject.activeInHierarchy);
-		var c = P<IRDSPlayerControls>();
+		var c = OnPlayer<IRDSPlayerControls>();
 		Assert.Equal(IRDSPlayerControls.ControlType.KeyboardARA, c.controlType);
 		Run(5.2f);
 		Assert.Equal(IRDSPlayerControls.ControlType.mobile, c.controlType);
@@ -94,20 +94,20 @@ public class HudTests
 	[Fact]
 	public void Job12_GaugesFollowTheCar()
 	{
-		Go();
-		var d = P<IRDSDrivetrain>();
+		StartRace();
+		var d = OnPlayer<IRDSDrivetrain>();
 		d.Rpm = 7500;
 		d.turboAirPresure = 25;
-		P<IRDSCarControllInput>().CarSpeed = 50;
+		OnPlayer<IRDSCarControllInput>().CarSpeed = 50;
 		foreach (var (g, t) in new[] { (0, "R"), (1, "N"), (3, "2") })
 		{
 			d.gear = g;
-			F();
+			Frame();
 			Assert.Equal(t, h.gearText.text);
 		}
 		Assert.Equal(.4985f, h.rpmFill.value, 4);
 		Assert.Equal(.4985f, h.turboFill.value, 4);
-		Assert.Equal("7500 180 --.--.--", T(h.rpmText, h.Speed, h.currentLap));
+		Assert.Equal("7500 180 --.--.--", Texts(h.rpmText, h.Speed, h.currentLap));
 		s.Green();
 		Run(2);
 		Assert.Equal("00:02:10", h.currentLap.text);
@@ -116,41 +116,41 @@ public class HudTests
 	[Fact]
 	public void Job12_SpeedInMph()
 	{
-		Go(p: () => PlayerPrefs.SetInt("speedUnit", 1));
-		P<IRDSCarControllInput>().CarSpeed = 50;
-		F();
-		Assert.Equal("112 mph", J(h.Speed.text, h.ItemsToDisableOnEnd[5].GetComponent<UILabel>().text));
+		StartRace(p: () => PlayerPrefs.SetInt("speedUnit", 1));
+		OnPlayer<IRDSCarControllInput>().CarSpeed = 50;
+		Frame();
+		Assert.Equal("112 mph", Join(h.Speed.text, h.ItemsToDisableOnEnd[5].GetComponent<UILabel>().text));
 	}
 
 	[Fact]
 	public void Job13_LapChangeShowsLapsAndOpensDrs()
 	{
-		Go().Green();
+		StartRace().Green();
 		s.Lap(s.player);
-		Assert.Equal("Lap 2/3 01:00:00 01:00:00", T(h.playerLap, h.lastLap, h.bestLapF));
-		Assert.True(Drs.activeSelf && h.alaMobileLabel.activeSelf);
+		Assert.Equal("Lap 2/3 01:00:00 01:00:00", Texts(h.playerLap, h.lastLap, h.bestLapF));
+		Assert.True(DrsDetector.activeSelf && h.alaMobileLabel.activeSelf);
 	}
 
 	[Fact]
 	public void Job13_LapUnder40sIsUndone()
 	{
-		Go().Green();
-		var ai = P<IRDSCarControllerAI>();
+		StartRace().Green();
+		var ai = OnPlayer<IRDSCarControllerAI>();
 		s.Lap(s.player);
 		s.Lap(s.player, 30);
 		Assert.Equal(2, ai.GetLap());
-		Assert.Equal("01:00:00 Lap 2/3 01:00:00", J(ai.GetFastestLapTimeString(), h.playerLap.text, h.bestLapF.text));
+		Assert.Equal("01:00:00 Lap 2/3 01:00:00", Join(ai.GetFastestLapTimeString(), h.playerLap.text, h.bestLapF.text));
 		s.Lap(s.player, 50);
-		Assert.Equal("Lap 3/3 00:50:00", T(h.playerLap, h.bestLapF));
+		Assert.Equal("Lap 3/3 00:50:00", Texts(h.playerLap, h.bestLapF));
 	}
 
 	[Fact]
 	public void Job13_QualiAndPracticeLapLabels()
 	{
-		Go(race: false).Green();
+		StartRace(race: false).Green();
 		s.Lap(s.player);
 		Assert.Equal("Quali 2/3", h.playerLap.text);
-		Go(mode: 3).Green();
+		StartRace(mode: 3).Green();
 		s.Lap(s.player);
 		Assert.Equal("FP 2", h.playerLap.text);
 	}
@@ -158,8 +158,8 @@ public class HudTests
 	[Fact]
 	public void Job14_PositionLabel()
 	{
-		Go();
-		var ai = P<IRDSCarControllerAI>();
+		StartRace();
+		var ai = OnPlayer<IRDSCarControllerAI>();
 		ai.racePosition = 3;
 		Assert.Equal("3", h.playerPosition.text);
 		h.useTotalDrivers = true;
@@ -170,18 +170,18 @@ public class HudTests
 	[Fact]
 	public void Job15_TyreAndWingColoursAndLowTyreCall()
 	{
-		Go();
-		var dl = P<damageLogic>();
+		StartRace();
+		var dl = OnPlayer<damageLogic>();
 		dl.frontWingDamage = .25f;
 		dl.rearWingDamage = 1;
 		// Soft at 3 laps: range 0.5885 (issue 7 mend 1: scaled once); rear wheels wear six times faster
 		Tyres(0, .29425f, .0490417f, .1f);
-		Col(0, 1, h.radFL);
-		Col(1, 1, h.radFR);
-		Col(1, 1, h.radRL);
-		Col(1, 0, h.radRR);
-		Col(.5f, 1, h.fWing);
-		Col(1, 0, h.rWIng);
+		AssertColour(0, 1, h.radFL);
+		AssertColour(1, 1, h.radFR);
+		AssertColour(1, 1, h.radRL);
+		AssertColour(1, 0, h.radRR);
+		AssertColour(.5f, 1, h.fWing);
+		AssertColour(1, 0, h.rWIng);
 		Assert.Same(h.calls[0], Radio.clip);
 		Assert.True(h.transform.Find("BoxCalling").gameObject.activeSelf);
 		Run(5);
@@ -193,7 +193,7 @@ public class HudTests
 	[Fact]
 	public void Job16_TeamRadioCallWaitsForTheOneOnAir()
 	{
-		Go();
+		StartRace();
 		var a = Radio;
 		var box = h.transform.Find("BoxCalling").GetComponent<TweenScale>();
 		h.teamRadioBox(2);
@@ -215,20 +215,20 @@ public class HudTests
 	[Fact]
 	public void Job17_PitTyreChoice()
 	{
-		Go();
+		StartRace();
 		h.pitWindow.SetActive(true);
 		h.onChoseMegaSoft();
 		Assert.False(h.pitWindow.activeSelf);
 		Tyres(.066f); // half of MegaSoft's 0.055 * 2 + 0.022
-		Col(1, 1, h.radFL);
-		Assert.Equal(2.2f, W("WheelFR3").grip);
+		AssertColour(1, 1, h.radFL);
+		Assert.Equal(2.2f, Wheel("WheelFR3").grip);
 	}
 
 	[Fact]
 	public void Job18_CameraChangeCyclesModelsAndEngineVolume()
 	{
-		Go();
-		var v = P<AudioSource>();
+		StartRace();
+		var v = OnPlayer<AudioSource>();
 		Assert.Equal(.7f, v.volume, 3);
 		h.onCamChange();
 		Assert.True(h.halfCar.activeSelf && h.steeringWheel.activeSelf && h.driverScaled.activeSelf);
@@ -244,11 +244,11 @@ public class HudTests
 	[Fact]
 	public void Job18_FavouriteViewReturnsAtStart()
 	{
-		Go();
+		StartRace();
 		h.onCamChange();
 		h.onPause();
 		Assert.Equal(1, PlayerPrefs.GetInt("favCam"));
-		Go(p: () => PlayerPrefs.SetInt("favCam", 2));
+		StartRace(p: () => PlayerPrefs.SetInt("favCam", 2));
 		Run(.5f);
 		Assert.Equal(.1f, h.targetCam.distance);
 		Assert.True(h.halfCar.activeSelf);
@@ -257,7 +257,7 @@ public class HudTests
 	[Fact]
 	public void Job19_PauseAndResume()
 	{
-		Go();
+		StartRace();
 		var g = h.rpmText.transform.parent.gameObject;
 		h.onPause();
 		Assert.True(h.pauseUI.activeSelf);
@@ -272,14 +272,14 @@ public class HudTests
 	[Fact]
 	public void Job19_TimeAttackBestLapSavedAndSubmitted()
 	{
-		Go(mode: 3).Green();
+		StartRace(mode: 3).Green();
 		s.Lap(s.player);
 		var b = Singleton<GooglePlayManager>.Instance.GetLeaderBoard("lb_melbourne");
 		h.onPause();
 		Assert.Equal(60f, PlayerPrefs.GetFloat("0lap"), 3);
 		Assert.Equal(60000, b.GetCurrentPlayerScore(0, 0).LongScore);
 		h.onResume();
-		P<IRDSCarControllerAI>().fastestLapTime = 40;
+		OnPlayer<IRDSCarControllerAI>().fastestLapTime = 40;
 		h.onPause();
 		Assert.Equal(60f, PlayerPrefs.GetFloat("0lap"), 3);
 		Assert.Equal(60000, b.GetCurrentPlayerScore(0, 0).LongScore);
@@ -288,11 +288,11 @@ public class HudTests
 	[Fact]
 	public void Job20_ControlSchemeAndTiltCamera()
 	{
-		Go(p: () => PlayerPrefs.SetInt("actualControl", 0));
-		var c = P<IRDSPlayerControls>();
+		StartRace(p: () => PlayerPrefs.SetInt("actualControl", 0));
+		var c = OnPlayer<IRDSPlayerControls>();
 		var sel = GameObject.Find("LevelLoad").GetComponent<IRDSLevelLoadVariables>().otherPlayers[0].controlAsigments;
 		var cam = h.maincam.transform;
-		string St() => J(new[] { h.tiltCont, h.touchCont, h.analogCont, h.lapelTilt, h.labelTap, h.pauseUI, h.controlUI }.Select(o => o.activeSelf ? "1" : "0").Append(sel.mobileControlSelected + "" + c.mobileControlSelected).ToArray());
+		string St() => Join(new[] { h.tiltCont, h.touchCont, h.analogCont, h.lapelTilt, h.labelTap, h.pauseUI, h.controlUI }.Select(o => o.activeSelf ? "1" : "0").Append(sel.mobileControlSelected + "" + c.mobileControlSelected).ToArray());
 		Input.acceleration = new Vector3(.25f, 0, 0);
 		h.onSetAnalog();
 		Run(.2f);
@@ -300,7 +300,7 @@ public class HudTests
 		Assert.Equal(0, cam.eulerAngles.z, 2);
 		h.onSetTilt();
 		Assert.Equal("1 0 0 1 0 1 0 00", St());
-		F();
+		Frame();
 		Assert.Equal(359, cam.eulerAngles.z, 2); // one sample of x 0.25 in the window of ten: -1 degree
 		Run(.9f);
 		Assert.Equal(350, cam.eulerAngles.z, 2);
@@ -311,26 +311,26 @@ public class HudTests
 	[Fact]
 	public void Job21_GapToCarsAheadAndBehind()
 	{
-		Go();
+		StartRace();
 		var o = s.cars[2].GetComponent<IRDSCarControllerAI>();
 		var tw = h.gapAfter.transform.parent.GetComponent<TweenScale>();
 		Run(1.1f);
 		Assert.False(tw.enabled);
 		h.onShowGapWithPrev(1, o, Color.red);
 		h.onShowGapWithNext(1.234f, o, new Color(0, 0, 1, .5f));
-		Assert.Equal("3 COR 1.23 ", T(h.posAfter, h.nameAfter, h.gapAfter, h.gapBefore));
+		Assert.Equal("3 COR 1.23 ", Texts(h.posAfter, h.nameAfter, h.gapAfter, h.gapBefore));
 		Assert.Equal(new Color(0, 0, 1), h.colorAfter.color);
 		Assert.True(tw.enabled);
-		P<IRDSCarControllerAI>().racePosition = 6;
+		OnPlayer<IRDSCarControllerAI>().racePosition = 6;
 		h.onShowGapWithNext(9, o, Color.red);
 		h.onShowGapWithPrev(.5f, o, Color.red);
-		Assert.Equal("1.23 0.50 COR 3", T(h.gapAfter, h.gapBefore, h.nameBefore, h.posBefore));
+		Assert.Equal("1.23 0.50 COR 3", Texts(h.gapAfter, h.gapBefore, h.nameBefore, h.posBefore));
 	}
 
 	[Fact]
 	public void Job22_DrsCanEnableIcon()
 	{
-		Go();
+		StartRace();
 		Assert.Equal(h.drsOff, h.drsIcon.color);
 		h.onDrsCanBeEnabled();
 		Assert.Equal(Color.white, h.drsIcon.color);
@@ -339,10 +339,10 @@ public class HudTests
 	[Fact]
 	public void Job23_RaceEndSavesStandingsAndLoadsResults()
 	{
-		Go(1).Green();
+		StartRace(1).Green();
 		s.Lap(s.player);
 		Assert.Equal("Finish", h.playerLap.text);
-		Assert.Equal("0 1 2 3 4 5|2 1 1 1 1 1|01:00:00", J(Res()) + "|" + J(Res("lapsCompleted")) + "|" + Res("fastestLaps")[0]);
+		Assert.Equal("0 1 2 3 4 5|2 1 1 1 1 1|01:00:00", Join(Results()) + "|" + Join(Results("lapsCompleted")) + "|" + Results("fastestLaps")[0]);
 		Assert.True(h.finalUI.activeSelf && h.positionObj[0].activeSelf);
 		Assert.False(h.rpmText.gameObject.activeInHierarchy);
 		Run(4.7f);
@@ -356,22 +356,22 @@ public class HudTests
 	{
 		try
 		{
-			Go(1, mode: 0, p: () => HandleGraphicsQuality.rivalsNumber = 8).Green();
+			StartRace(1, mode: 0, p: () => HandleGraphicsQuality.rivalsNumber = 8).Green();
 			h.penaltyAfterRace = true;
 			s.Lap(s.player);
-			Assert.Equal("1 2 3 4 5 0 6 7", J(Res("raceResultChamp")));
+			Assert.Equal("1 2 3 4 5 0 6 7", Join(Results("raceResultChamp")));
 		}
 		finally { HandleGraphicsQuality.rivalsNumber = 6; }
-		Go(1).Green();
-		P<IRDSCarControllerAI>().driveThroughPits = true;
+		StartRace(1).Green();
+		OnPlayer<IRDSCarControllerAI>().driveThroughPits = true;
 		s.Lap(s.player);
-		Assert.Equal("1 2 3 4 5 0", J(Res()));
+		Assert.Equal("1 2 3 4 5 0", Join(Results()));
 	}
 
 	[Fact]
 	public void Job23_QualiEndSavesTimeAndLoadsQualiResults()
 	{
-		Go(1, false).Green();
+		StartRace(1, false).Green();
 		s.Lap(s.player);
 		Assert.Equal(60f, PlayerPrefs.GetFloat("qualiTime"), 3);
 		Assert.False(PlayerPrefs.HasKey("raceResult"));
@@ -382,15 +382,15 @@ public class HudTests
 	[Fact]
 	public void Job23_LostWheelEndsRaceAsDnfOrAbortsQuali()
 	{
-		Go().Green();
+		StartRace().Green();
 		h.wheelFlew[1] = true;
-		F();
+		Frame();
 		Assert.Equal(Color.red, h.radFL.color);
-		Assert.Equal("1 2 3 4 5 0", J(Res()));
+		Assert.Equal("1 2 3 4 5 0", Join(Results()));
 		Assert.False(h.finalUI.activeSelf);
 		Run(5.2f);
 		Assert.Equal("RaceResults", Scene);
-		Go(race: false, mode: 0);
+		StartRace(race: false, mode: 0);
 		h.wheelFlew[2] = true;
 		Run(5.2f);
 		Assert.True(PlayerPrefs.HasKey("qualiTimeChamp"));
@@ -400,10 +400,10 @@ public class HudTests
 	[Fact]
 	public void Job24_MenuActions()
 	{
-		Go();
+		StartRace();
 		h.onPause();
 		h.toMainMenu();
-		F();
+		Frame();
 		Assert.Equal(("MainMenu", "loadingScene", 1f), (MenuUIAnimator.sceneToLoad, Scene, Time.timeScale));
 		Assert.True(s.track == null);
 		SceneManager.LoadScene("Race");
@@ -417,13 +417,13 @@ public class HudTests
 	[Fact]
 	public void Job24_GiveUp()
 	{
-		Go();
+		StartRace();
 		h.onPause();
 		h.GiveUp();
-		Assert.Equal("1 2 3 4 5 0", J(Res()));
+		Assert.Equal("1 2 3 4 5 0", Join(Results()));
 		Assert.False(h.pauseUI.activeSelf);
 		Assert.Equal(1, Time.timeScale);
-		Go(mode: 3);
+		StartRace(mode: 3);
 		h.GiveUp();
 		Assert.Equal("TimeAttackResults", Scene);
 		Assert.False(PlayerPrefs.HasKey("raceResult"));
@@ -435,13 +435,13 @@ public class HudTests
 	[Fact]
 	public void Job25_SteeringWheelDisplay()
 	{
-		Go();
-		var u = P<SteeringWheelUI>();
-		var d = P<IRDSDrivetrain>();
+		StartRace();
+		var u = OnPlayer<SteeringWheelUI>();
+		var d = OnPlayer<IRDSDrivetrain>();
 		d.Rpm = 3500;
 		d.gear = 4;
-		F();
-		Assert.Equal("3500 3 --.--.--", J(u.rpmText.text, u.gearText.text, u.currentLap.text));
+		Frame();
+		Assert.Equal("3500 3 --.--.--", Join(u.rpmText.text, u.gearText.text, u.currentLap.text));
 		Assert.Equal(Enumerable.Range(0, 10).Select(i => i < 4), u.leds.Select(l => l.activeSelf));
 		s.Green();
 		Run(1);
