@@ -111,7 +111,6 @@ namespace UnityEngine
 		{
 			if (co.wait is WaitForSeconds) return Time.time >= co.resumeAt;
 			if (co.wait is AsyncOperation op) return op.isDone;
-			if (co.wait is Coroutine inner) return inner.done;
 			return true;
 		}
 

@@ -336,8 +336,6 @@ namespace UnityEngine
 				if (this is MonoBehaviour b && b.awoken && gameObject.activeInHierarchy && gameObject.inScene) b.Call(value ? "OnEnable" : "OnDisable");
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -403,7 +401,5 @@ namespace UnityEngine
 			EngineLoop.Step(co);
 			return co;
 		}
-
-		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this); }
 	}
 }

@@ -7,8 +7,6 @@ namespace UnityEngine
 	public enum RigidbodyConstraints
 	{
 		None = 0,
-		FreezePosition = 14,
-		FreezeRotation = 112,
 		FreezeAll = 126
 	}
 
@@ -38,15 +36,12 @@ namespace UnityEngine
 	{
 		Vector3 dir;
 		public Vector3 origin;
-		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
 		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public float distance;
-		public Collider collider;
 	}
 
 	public struct Bounds
@@ -115,9 +110,7 @@ namespace UnityEngine
 				far = Math.Min(far, Math.Max(t1, t2));
 				if (near > far) return false;
 			}
-			hitInfo.distance = near;
 			hitInfo.point = ray.origin + ray.direction * near;
-			hitInfo.collider = this;
 			return true;
 		}
 	}
