@@ -7,7 +7,6 @@ public class AndroidAdMobController : MonoBehaviour
 	public string unitId;
 	public string interstitialUnitId;
 	public bool interstitialReady;
-	public int interstitialsShown;
 
 	public void Init(string unitId) { this.unitId = unitId; }
 
@@ -21,7 +20,6 @@ public class AndroidAdMobController : MonoBehaviour
 			return;
 		Debug.Log("Interstitial ad shown: " + interstitialUnitId);
 		interstitialReady = false;
-		interstitialsShown++;
 	}
 }
 

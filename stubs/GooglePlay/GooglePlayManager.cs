@@ -30,11 +30,10 @@ public class GPScore
 
 public class GPLeaderBoard
 {
-	public readonly string Id;
 	readonly string currentPlayerId;
 	List<GPScore> scores = new List<GPScore>();
 
-	public GPLeaderBoard(string id, string currentPlayerId) { Id = id; this.currentPlayerId = currentPlayerId; }
+	public GPLeaderBoard(string currentPlayerId) { this.currentPlayerId = currentPlayerId; }
 
 	// Keeps each player's best (lowest, as for lap times) score; ranks run 1.. by ascending score.
 	public void Submit(GooglePlayerTemplate player, long score)
@@ -65,11 +64,10 @@ public class GooglePlayManager : MonoBehaviour
 	public static event Action<GooglePlayResult> ActionLeaderboardsLoaded;
 	public static event Action<GooglePlayResult> ActionScoresListLoaded;
 
-	// Stand-in settings for the host: the sign-in state and the signed-in player's name.
+	// Stand-in setting for the host: the sign-in state.
 	public static bool signedIn = true;
-	public static string playerName = "Player";
 
-	public readonly GooglePlayerTemplate player = new GooglePlayerTemplate("me", playerName);
+	public readonly GooglePlayerTemplate player = new GooglePlayerTemplate("me", "Player");
 	readonly Dictionary<string, GPLeaderBoard> boards = new Dictionary<string, GPLeaderBoard>();
 	readonly Dictionary<string, GooglePlayerTemplate> players = new Dictionary<string, GooglePlayerTemplate>();
 
@@ -93,7 +91,7 @@ public class GooglePlayManager : MonoBehaviour
 	public GPLeaderBoard GetLeaderBoard(string leaderboardId)
 	{
 		if (!boards.TryGetValue(leaderboardId, out GPLeaderBoard board))
-			boards[leaderboardId] = board = new GPLeaderBoard(leaderboardId, player.playerId);
+			boards[leaderboardId] = board = new GPLeaderBoard(player.playerId);
 		return board;
 	}
 

@@ -6,7 +6,6 @@ public class InvBaseItem
 {
 	public enum Slot { None, Weapon, Shield, Body, Shoulders, Bracers, Boots, Trinket }
 
-	public string name;
 	public Slot slot = Slot.None;
 	public int minItemLevel = 1, maxItemLevel = 50;
 	public GameObject attachment;
