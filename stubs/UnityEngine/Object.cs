@@ -34,11 +34,6 @@ namespace UnityEngine
 			else if (obj) obj.destroyed = true;
 		}
 
-		public static Object Instantiate(Object original) { return Instantiate<Object>(original); }
-		public static Object Instantiate(Object original, Transform parent) { return Instantiate<Object>(original, parent); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate<Object>(original, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Instantiate<Object>(original, position, rotation, parent); }
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return Clone(original, go => { });
