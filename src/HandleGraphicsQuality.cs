@@ -83,7 +83,7 @@ public class HandleGraphicsQuality : MonoBehaviour {
 		}
 	}
 
-	void fixedUpdate () {
+	void FixedUpdate () {
 		constantlySetButtonColor();
 	}
 }

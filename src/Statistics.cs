@@ -160,11 +160,11 @@ public class Statistics : MonoBehaviour
         {
             thisAllUpgdVals = PlayerPrefsX.GetIntArray(thisCarUpPrefName);
         }
-        // The saved level multiplies the step, measured from the current bar, which already
-        // includes the earlier upgrades.
-        gainSpeed = thisAllUpgdVals[0] * (maxSpeedBar.value - currentSpeed.value) / upgradeSpeedPrices.Length + currentSpeed.value;
-        gainAcc = thisAllUpgdVals[1] * (maxAcceBar.value - currentAcce.value) / upgradeAccePrices.Length + currentAcce.value;
-        gainNitro = thisAllUpgdVals[2] * (maxNitroBar.value - currentNitro.value) / upgradeNitroPrices.Length + currentNitro.value;
+        // The next gain target is one step above the current bar, which already includes the
+        // earlier upgrades.
+        gainSpeed = speedValueDividendum + currentSpeed.value;
+        gainAcc = acceValueDividendum + currentAcce.value;
+        gainNitro = nitroValueDividendum + currentNitro.value;
     }
 
     public void improveSpeed()

@@ -64,7 +64,7 @@ public class uvTwoEdit : MonoBehaviour {
     }
 
     void Distruggi() {
-        for (int i = 0; i < GetComponent<MeshFilter>().mesh.vertices.Length; i++) {
+        for (int i = 0; i < deletable.Count; i++) {
             // DestroyImmediate is used because Destroy is not allowed in edit mode.
             DestroyImmediate(deletable[i]);
         }
@@ -89,6 +89,7 @@ public class uvTwoEdit : MonoBehaviour {
         for (int j = 0; j < 100; j++) {
             GameObject textGO = new GameObject();
             textGO.AddComponent<TextMesh>();
+            deletable.Add(textGO);
             TextMesh textMsh = textGO.GetComponent<TextMesh>();
             textMsh.transform.position = transform.TransformPoint(vertices[j]);
             textMsh.text = j.ToString() + ", " + uv[j].y.ToString();
@@ -114,6 +115,7 @@ public class uvTwoEdit : MonoBehaviour {
                     if(j < 1000)
                     {
                         GameObject empty = new GameObject();
+                        deletable.Add(empty);
                         empty.transform.position = transform.TransformPoint(vertices[j]);
                         empty.transform.localScale = Vector3.one * 0.1f;
                     }

@@ -128,6 +128,8 @@ public class CarTests
 		var ar = Part<IRDSAerodynamicResistance>(s.player);
 		var inp = Part<IRDSCarControllInput>(s.player);
 		inp.throttleInput = 1;
+		// issue 12 mend 3: an AI car in the zone logs no error
+		Assert.Empty(SmallScene.Log(() => s.Pass(s.cars[1], z)));
 		s.Pass(s.player, z);
 		Assert.True(z.gameObject.activeSelf);
 		Assert.Equal(Vector3.zero, ar.coefficients);
@@ -301,6 +303,10 @@ public class CarTests
 		Assert.False(PlayerPrefs.HasKey("raceResult"));
 		Frames(.4f);
 		Assert.Equal(new[] { "1", "2", "3", "4", "5", "0" }, PlayerPrefsX.GetStringArray("raceResult"));
+		// issue 12 mend 2: the standings are saved once
+		PlayerPrefs.DeleteKey("raceResult");
+		Frames();
+		Assert.False(PlayerPrefs.HasKey("raceResult"));
 		Frames(4.6f);
 		Assert.NotEqual("RaceResults", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Frames(.7f);

@@ -217,6 +217,10 @@ public class EditorTests
 		e.alterUVTwo = true; Frames();
 		var mk = Object.FindObjectsOfType<Transform>().Where(x => x.localScale == Vector3.one * .1f).ToArray();
 		AssertNear(new Vector3(3, 10, 0), Assert.Single(mk).position);
+		// issue 12 mend 7: the labels and the marker are destroyed
+		e.distruttore = true; Frames();
+		Assert.Empty(Object.FindObjectsOfType<TextMesh>());
+		Assert.True(mk[0] == null);
 	}
 
 	[Fact]

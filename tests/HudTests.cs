@@ -213,6 +213,19 @@ public class HudTests
 	}
 
 	[Fact]
+	public void Job16_CallDuringLeadInWaitsForTheOneOnAir()
+	{
+		StartRace();
+		h.teamRadioBox(3);
+		h.teamRadioBox(0);
+		Run(6.5f);
+		Assert.Same(h.calls[3], Radio.clip);
+		Run(2);
+		Assert.Same(h.calls[0], Radio.clip);
+		Assert.True(Radio.isPlaying);
+	}
+
+	[Fact]
 	public void Job17_PitTyreChoice()
 	{
 		StartRace();
@@ -306,6 +319,16 @@ public class HudTests
 		Assert.Equal(350, cam.eulerAngles.z, 2);
 		h.onSetTap();
 		Assert.Equal("0 1 0 0 1 1 0 11", St());
+	}
+
+	[Fact]
+	public void Job20_TiltChosenMidRaceRollsCamera()
+	{
+		StartRace();
+		Input.acceleration = new Vector3(.25f, 0, 0);
+		h.onSetTilt();
+		Run(.2f);
+		Assert.Equal(350, h.maincam.transform.eulerAngles.z, 2);
 	}
 
 	[Fact]

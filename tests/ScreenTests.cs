@@ -22,8 +22,8 @@ static class SmallScene
 	public static string Floats(params float[] a) => string.Join(" ", a.Select(x => x.ToString("0.###", CultureInfo.InvariantCulture)));
 	public static string Log(Action a)
 	{
-		var o = Console.Out; var w = new StringWriter(); Console.SetOut(w);
-		try { a(); } finally { Console.SetOut(o); }
+		var o = Console.Out; var e = Console.Error; var w = new StringWriter(); Console.SetOut(w); Console.SetError(w);
+		try { a(); } finally { Console.SetOut(o); Console.SetError(e); }
 		return w.ToString();
 	}
 	public static GameObject[] Tagged(string t) => GameObject.FindGameObjectsWithTag(t);
@@ -102,8 +102,11 @@ public class ScreenTests
 		}
 		PlayerPrefs.SetInt("GraphicsLevel", 7);
 		QualitySettings.SetQualityLevel(0);
-		Gfx();
+		var q = Gfx();
 		Assert.Equal(0, QualitySettings.GetQualityLevel());
+		// issue 12 mend 1: FixedUpdate shows state 0 on the mid button
+		Frames();
+		Assert.Equal(new[] { false, true, false }, new[] { q.lowBut, q.midBut, q.hiBut }.Select(b => b.state == ButtonState.Normal));
 	}
 
 	static Statistics Garage(int car, int cls)
@@ -160,6 +163,9 @@ public class ScreenTests
 		s.improveSpeed();
 		Assert.Equal("0.6", Floats(s.currentSpeed.value));
 		Assert.Equal(new[] { 2, 1, 1 }, PlayerPrefsX.GetIntArray("12up"));
+		// issue 12 mend 6: a second purchase goes one more step, where reopening at level 3 puts the bar (0.7, as above)
+		s.improveSpeed();
+		Assert.Equal("0.7", Floats(s.currentSpeed.value));
 		s.onChangeColor(2);
 		var c = new Color(.8666667f, .8666667f, .8666667f, 1);
 		Assert.Equal(c, s.StripesMat.color);

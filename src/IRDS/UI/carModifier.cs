@@ -572,6 +572,7 @@ namespace IRDS.UI
 						if (wwayTimer > 12f)
 						{
 							oH.playerPenalizedLast(true);
+							penalizedForWWay = true;
 						}
 					}
 				}
@@ -822,7 +823,7 @@ namespace IRDS.UI
 				drsEnabled = true;
 
 			}
-			if (other.tag == "drsZoneQuali")
+			if (other.tag == "drsZoneQuali" && playercar)
 			{
 				DrsIcon.color = new Color(241f / 255f, 255f / 255f, 0f / 255f, 255f / 255f);
 				drsEnabled = true;

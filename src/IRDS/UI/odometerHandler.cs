@@ -276,8 +276,7 @@ namespace IRDS.UI
 
 
             // Each matching block rewrites the pit labels and multiplies gripRanges, which
-            // lengthens tyre life for longer races. Blocks run in order, so a later match
-            // overwrites the labels set by an earlier one.
+            // lengthens tyre life for longer races.
             if (MenuUIAnimator.raceMode > 0)
             {
 
@@ -729,8 +728,8 @@ namespace IRDS.UI
 
         /// <summary>
         /// Only one call can wait at a time: a call that arrives during playback replaces any
-        /// earlier held call. actualCall is read later by waitToStartCall to size the widget and
-        /// the wait. Reasons outside 0 to 3 do nothing.
+        /// earlier held call. waitToStartCall sizes the widget and the wait by the playing clip.
+        /// Reasons outside 0 to 3 do nothing.
         /// </summary>
         public void teamRadioBox(int reason)
         {
@@ -813,11 +812,11 @@ namespace IRDS.UI
             inCall = true;
             teamRadioWidget.gameObject.SetActive(true);
             teamRadioWidget.enabled = true;
-            teamRadioWidget.duration = calls[actualCall].length + 2;
+            teamRadioWidget.duration = pitAudio.clip.length + 2;
             yield return new WaitForSeconds(1f);
             Debug.Log(actualCall);
             pitAudio.Play();
-            yield return new WaitForSeconds(calls[actualCall].length + 1f);
+            yield return new WaitForSeconds(pitAudio.clip.length + 1f);
             inCall = false;
         }
 
@@ -1387,6 +1386,8 @@ namespace IRDS.UI
         public void onSetTilt()
         {
             isTilt = true;
+            while (filterDataQueue.Count < filterLength)
+                filterDataQueue.Enqueue(Input.acceleration);
             analogCont.SetActive(false);
             tiltCont.SetActive(true);
             touchCont.SetActive(false);
