@@ -6,8 +6,9 @@ using IRDS.UI;
 using UnityEngine.SceneManagement;
 
 // The start: plays the engine's part. It sets the menu's choices, builds the race scene, runs the countdown and a
-// three-lap race by moving the cars through the track's triggers and setting their telemetry, and prints the HUD's
-// labels as the game's scripts change them, then the standings the game saved and the scene it loaded.
+// three-lap race by moving the cars through the track's triggers and setting their telemetry, with one bump of the
+// player into the car ahead and the drive-through it earns served through the pit lane, and prints the HUD's labels
+// as the game's scripts change them, then the standings the game saved and the scene it loaded.
 public static class Program
 {
 	public static void Main()
@@ -22,16 +23,23 @@ public static class Program
 		PlayerPrefs.SetInt("actualControl", 1);
 		RaceScene scene = RaceScene.Build();
 		var hud = scene.hud;
-		var watched = new Dictionary<string, UILabel> { { "lap", hud.playerLap }, { "position", hud.playerPosition }, { "last lap", hud.lastLap }, { "best lap", hud.bestLapF } };
+		var icca = scene.player.GetComponent<IRDSCarControllerAI>();
+		var watched = new Dictionary<string, Func<string>>
+		{
+			{ "lap", () => hud.playerLap.text }, { "position", () => hud.playerPosition.text }, { "last lap", () => hud.lastLap.text }, { "best lap", () => hud.bestLapF.text },
+			{ "radar front wing", () => hud.fWing.color.ToString() }, { "team radio", () => hud.GetComponent<AudioSource>()?.clip?.name },
+			{ "drive-through", () => icca.driveThroughPits ? "given" : scene.driveThrough.direction == AnimationOrTween.Direction.Reverse ? "served" : "" }
+		};
 		var shown = new Dictionary<string, string>();
 		var sand = new PhysicMaterial("sandGrass");
 		var asphalt = new PhysicMaterial("asphalt");
 		float[] lapTime = { 60, 58, 61, 63, 64, 66 };
 		float[] progress = Enumerable.Repeat(-0.01f, scene.cars.Count).ToArray();
 		var marks = new (float at, BoxCollider trigger)[] { (0.1f, scene.sectorOne), (0.3f, scene.drsZone), (0.5f, scene.lapHalf), (1f, scene.lapLine) };
+		var pitLane = new (float at, BoxCollider trigger)[] { (0.6f, scene.pitEntrance), (0.7f, scene.pitExit) };
 		Vector3[] park = scene.cars.Select(c => c.transform.position).ToArray();
 		const float frame = 0.25f;
-		bool lightsOut = false;
+		bool lightsOut = false, bumped = false;
 		float nextGauges = 10f;
 
 		while (SceneManager.GetActiveScene().name != "RaceResults" && Time.time < 600f)
@@ -42,14 +50,22 @@ public static class Program
 				float before = progress[i];
 				if (IRDSStatistics.canRace) progress[i] += frame / lapTime[i];
 				car.transform.position = park[i];
-				foreach (var mark in marks)
+				// Each car keeps its own lane across the track, so no two cars touch in a trigger.
+				foreach (var mark in i == 0 && icca.driveThroughPits ? marks.Concat(pitLane) : marks)
 				{
-					if (Math.Floor(before - mark.at) != Math.Floor(progress[i] - mark.at)) car.transform.position = mark.trigger.transform.position;
+					if (Math.Floor(before - mark.at) != Math.Floor(progress[i] - mark.at)) car.transform.position = mark.trigger.transform.position + new Vector3(2.2f * i - 5.5f, 0, 0);
 				}
 			}
 			int[] order = Enumerable.Range(0, progress.Length).OrderByDescending(i => progress[i]).ToArray();
 			for (int rank = 0; rank < order.Length; rank++) scene.cars[order[rank]].GetComponent<IRDSCarControllerAI>().racePosition = rank + 1;
 			Drive(scene.player, progress[0], sand, asphalt);
+			if (!bumped && progress[0] >= 0.4f)
+			{
+				bumped = true;
+				carModifier ahead = scene.cars[order[Array.IndexOf(order, 0) - 1]];
+				Console.WriteLine($"[{Time.time,6:0.0}s] the player bumps into driver {ahead.GetComponent<IRDSCarControllerAI>().driverName} at 20 m/s");
+				scene.Bump(scene.player, ahead, 20f, frame);
+			}
 
 			EngineLoop.RunFrame(frame);
 
@@ -60,10 +76,11 @@ public static class Program
 			}
 			foreach (var label in watched)
 			{
-				if (shown.TryGetValue(label.Key, out string old) ? old != label.Value.text : !string.IsNullOrEmpty(label.Value.text))
+				string text = label.Value();
+				if (shown.TryGetValue(label.Key, out string old) ? old != text : !string.IsNullOrEmpty(text))
 				{
-					shown[label.Key] = label.Value.text;
-					Console.WriteLine($"[{Time.time,6:0.0}s] {label.Key}: {label.Value.text}");
+					shown[label.Key] = text;
+					Console.WriteLine($"[{Time.time,6:0.0}s] {label.Key}: {text}");
 				}
 			}
 			if (Time.time >= nextGauges && hud.playerLap.text != "Finish")

@@ -131,6 +131,7 @@ public class RaceScene
 		Node(ui, "LastLapBg").AddComponent<UISprite>();
 		Node(ui, "LapBg").AddComponent<UISprite>();
 		driveThrough = Node(ui, "DriveThrough").AddComponent<TweenScale>();
+		driveThrough.enabled = false;
 		hud = ui.AddComponent<odometerHandler>();
 		hud.pitWindow = pit;
 		hud.drsIcon = Add<UISprite>(ui, "AlaMobile");
@@ -247,6 +248,7 @@ public class RaceScene
 		var damage = car.AddComponent<damageLogic>();
 		damage.wheelFL = fl;
 		damage.DriveThroughTS = driveThrough;
+		damage.breakSpeed = 30f;
 		var mod = car.AddComponent<carModifier>();
 		mod.playercar = isPlayer;
 		mod.idsw = car.GetComponentsInChildren<IRDSWheel>(true);
@@ -272,6 +274,20 @@ public class RaceScene
 		car.transform.position = trigger.transform.position;
 		EngineLoop.RunFrame(frame);
 		car.transform.position = park;
+		EngineLoop.RunFrame(frame);
+	}
+
+	// Drives a car into the back of the car ahead at the given closing speed, on a stretch clear of the triggers,
+	// for one frame, and both back to their places.
+	public void Bump(carModifier car, carModifier ahead, float speed, float frame = 0.1f)
+	{
+		Vector3 park = car.transform.position, parkAhead = ahead.transform.position;
+		car.transform.position = new Vector3(0, 0, -100);
+		ahead.transform.position = new Vector3(0, 0, -96);
+		ahead.GetComponent<Rigidbody>().velocity = car.GetComponent<Rigidbody>().velocity - new Vector3(0, 0, speed);
+		EngineLoop.RunFrame(frame);
+		car.transform.position = park;
+		ahead.transform.position = parkAhead;
 		EngineLoop.RunFrame(frame);
 	}
 

@@ -367,4 +367,44 @@ public class CarTests
 		Frames();
 		Assert.False(Distorter(s.player).activeSelf);
 	}
+
+	[Fact]
+	public void Job48_BumpDamagesWingAndGivesDriveThroughHardHitLosesWheel()
+	{
+		var s = Race.Start().Green();
+		var h = s.hud;
+		var d = Part<damageLogic>(s.player);
+		var ai = Part<IRDSCarControllerAI>(s.player);
+		var radio = Part<AudioSource>(h);
+		// hit from behind by the car in P2, at half the break speed: rear wing only, no call, no drive-through
+		s.Bump(s.cars[1], s.player, 15);
+		Assert.Equal((0f, .5f), (d.frontWingDamage, d.rearWingDamage));
+		Assert.False(ai.driveThroughPits);
+		Assert.Null(radio.clip);
+		// into the back of the car ahead
+		Part<IRDSCarControllerAI>(s.cars[1]).racePosition = 1;
+		ai.racePosition = 2;
+		s.Bump(s.player, s.cars[1], 20);
+		Assert.Equal(2f / 3, d.frontWingDamage, 5);
+		Assert.Equal("RGBA(1.000, 0.667, 0.000, 1.000)", h.fWing.color.ToString());
+		Assert.Same(h.calls[1], radio.clip);
+		Assert.True(ai.driveThroughPits && s.driveThrough.tweenFactor > 0);
+		Frames(5.2f);
+		Assert.Same(h.calls[3], radio.clip);
+		s.Bump(s.player, s.cars[2], 30);
+		Assert.Equal(new[] { false, true, false, false }, h.wheelFlew);
+		Assert.Equal(new[] { "1", "2", "3", "4", "5", "0" }, PlayerPrefsX.GetStringArray("raceResult"));
+	}
+
+	[Fact]
+	public void Job48_NothingDamagedAfterTheFinish()
+	{
+		var s = Race.Start(1).Green();
+		s.Lap(s.player);
+		var ai = Part<IRDSCarControllerAI>(s.player);
+		ai.racePosition = 3;
+		s.Bump(s.player, s.cars[1], 30);
+		Assert.Equal(0f, Part<damageLogic>(s.player).frontWingDamage);
+		Assert.False(s.hud.wheelFlew[1] || ai.driveThroughPits);
+	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: the player loop that the host drives frame by frame, with coroutines and triggers.
+// Stand-in for the Unity engine: the player loop that the host drives frame by frame, with coroutines, triggers and
+// collisions.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,7 +48,8 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-		// Runs one frame of the given length: Start, FixedUpdate and triggers, Update, coroutines, LateUpdate, destroys.
+		// Runs one frame of the given length: Start, FixedUpdate, triggers and collisions, Update, coroutines, LateUpdate,
+		// destroys.
 		public static void RunFrame(float seconds)
 		{
 			Time.frameCount++;
@@ -134,7 +136,8 @@ namespace UnityEngine
 		}
 
 		// A collider overlapping a trigger, where one side has a Rigidbody, gets OnTriggerEnter once on both sides,
-		// and OnTriggerExit when they part.
+		// and OnTriggerExit when they part. Two solid colliders of different rigidbodies that begin to touch get
+		// OnCollisionEnter on both sides.
 		static void CheckTriggers()
 		{
 			Collider[] all = objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled).ToArray();
@@ -145,15 +148,34 @@ namespace UnityEngine
 				{
 					Collider a = all[i], b = all[j];
 					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (!(a.isTrigger || b.isTrigger) || (ra == null && rb == null) || (ra != null && ra == rb)) continue;
+					bool trigger = a.isTrigger || b.isTrigger;
+					if (ra == rb || (!trigger && (ra == null || rb == null))) continue;
 					bool overlap = a.bounds.Intersects(b.bounds);
-					if (overlap && touching.Add((a, b))) { Send(a, b, "OnTriggerEnter"); Send(b, a, "OnTriggerEnter"); }
-					else if (!overlap && touching.Remove((a, b))) { Send(a, b, "OnTriggerExit"); Send(b, a, "OnTriggerExit"); }
+					if (overlap && touching.Add((a, b)))
+					{
+						if (trigger) { Send(a, b, "OnTriggerEnter"); Send(b, a, "OnTriggerEnter"); }
+						else { Collide(a, b); Collide(b, a); }
+					}
+					else if (!overlap && touching.Remove((a, b)) && trigger) { Send(a, b, "OnTriggerExit"); Send(b, a, "OnTriggerExit"); }
 				}
 			}
 		}
 
-		static void Send(Collider self, Collider other, string message)
+		// The contact point is the centre of the two boxes' overlap.
+		static void Collide(Collider self, Collider other)
+		{
+			Bounds a = self.bounds, b = other.bounds;
+			Vector3 lo = new Vector3(System.Math.Max(a.min.x, b.min.x), System.Math.Max(a.min.y, b.min.y), System.Math.Max(a.min.z, b.min.z));
+			Vector3 hi = new Vector3(System.Math.Min(a.max.x, b.max.x), System.Math.Min(a.max.y, b.max.y), System.Math.Min(a.max.z, b.max.z));
+			Send(self, new Collision
+			{
+				relativeVelocity = self.attachedRigidbody.velocity - other.attachedRigidbody.velocity,
+				contacts = new[] { new ContactPoint { point = (lo + hi) * 0.5f } },
+				gameObject = other.attachedRigidbody.gameObject
+			}, "OnCollisionEnter");
+		}
+
+		static void Send(Collider self, object other, string message)
 		{
 			if (!self.gameObject.activeInHierarchy) return;
 			self.gameObject.SendMessage(message, other);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: box colliders with bounds and ray tests, rigidbodies and physic materials.
+// Stand-in for the Unity engine: box colliders with bounds and ray tests, rigidbodies, collisions and physic materials.
 using System;
 
 namespace UnityEngine
@@ -42,6 +42,19 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point;
+	}
+
+	public struct ContactPoint
+	{
+		public Vector3 point;
+	}
+
+	// What OnCollisionEnter receives: the other body, the velocities' difference and where the two touch.
+	public class Collision
+	{
+		public Vector3 relativeVelocity { get; internal set; }
+		public ContactPoint[] contacts { get; internal set; }
+		public GameObject gameObject { get; internal set; }
 	}
 
 	public struct Bounds
