@@ -7,7 +7,8 @@ using UnityEngine.SceneManagement;
 
 // The start: plays the engine's part. It sets the menu's choices, builds the race scene, runs the countdown and a
 // three-lap race by moving the cars through the track's triggers and setting their telemetry, with one bump of the
-// player into the car ahead and the drive-through it earns served through the pit lane, and prints the HUD's labels
+// player into the car ahead and the drive-through it earns served through the pit lane. As the racing plug-in would,
+// it shows the gaps to the cars around at sector one and detects DRS before the DRS zone. It prints the HUD's labels
 // as the game's scripts change them, then the standings the game saved and the scene it loaded.
 public static class Program
 {
@@ -28,12 +29,15 @@ public static class Program
 		{
 			{ "lap", () => hud.playerLap.text }, { "position", () => hud.playerPosition.text }, { "last lap", () => hud.lastLap.text }, { "best lap", () => hud.bestLapF.text },
 			{ "radar front wing", () => hud.fWing.color.ToString() }, { "team radio", () => hud.GetComponent<AudioSource>()?.clip?.name },
-			{ "drive-through", () => icca.driveThroughPits ? "given" : scene.driveThrough.direction == AnimationOrTween.Direction.Reverse ? "served" : "" }
+			{ "drive-through", () => icca.driveThroughPits ? "given" : scene.driveThrough.direction == AnimationOrTween.Direction.Reverse ? "served" : "" },
+			{ "gap ahead", () => string.Join(" ", hud.posBefore.text, hud.nameBefore.text, hud.gapBefore.text).Trim() },
+			{ "gap behind", () => string.Join(" ", hud.posAfter.text, hud.nameAfter.text, hud.gapAfter.text).Trim() },
+			{ "DRS icon", () => hud.drsIcon.color.ToString() }
 		};
 		var shown = new Dictionary<string, string>();
 		var sand = new PhysicMaterial("sandGrass");
 		var asphalt = new PhysicMaterial("asphalt");
-		float[] lapTime = { 60, 58, 61, 63, 64, 66 };
+		float[] lapTime = { 60, 59.5f, 61, 63, 64, 66 };
 		float[] progress = Enumerable.Repeat(-0.01f, scene.cars.Count).ToArray();
 		var marks = new (float at, BoxCollider trigger)[] { (0.1f, scene.sectorOne), (0.3f, scene.drsZone), (0.5f, scene.lapHalf), (1f, scene.lapLine) };
 		var pitLane = new (float at, BoxCollider trigger)[] { (0.6f, scene.pitEntrance), (0.7f, scene.pitExit) };
@@ -44,6 +48,8 @@ public static class Program
 
 		while (SceneManager.GetActiveScene().name != "RaceResults" && Time.time < 600f)
 		{
+			bool Crossed(float before, float now, float at) => Math.Floor(before - at) != Math.Floor(now - at);
+			float playerBefore = progress[0];
 			for (int i = 0; i < scene.cars.Count; i++)
 			{
 				carModifier car = scene.cars[i];
@@ -53,12 +59,14 @@ public static class Program
 				// Each car keeps its own lane across the track, so no two cars touch in a trigger.
 				foreach (var mark in i == 0 && icca.driveThroughPits ? marks.Concat(pitLane) : marks)
 				{
-					if (Math.Floor(before - mark.at) != Math.Floor(progress[i] - mark.at)) car.transform.position = mark.trigger.transform.position + new Vector3(2.2f * i - 5.5f, 0, 0);
+					if (Crossed(before, progress[i], mark.at)) car.transform.position = mark.trigger.transform.position + new Vector3(2.2f * i - 5.5f, 0, 0);
 				}
 			}
 			int[] order = Enumerable.Range(0, progress.Length).OrderByDescending(i => progress[i]).ToArray();
 			for (int rank = 0; rank < order.Length; rank++) scene.cars[order[rank]].GetComponent<IRDSCarControllerAI>().racePosition = rank + 1;
 			Drive(scene.player, progress[0], sand, asphalt);
+			if (Crossed(playerBefore, progress[0], 0.1f)) scene.ShowGaps(progress, lapTime);
+			if (Crossed(playerBefore, progress[0], 0.25f)) scene.DetectDrs(progress, lapTime);
 			if (!bumped && progress[0] >= 0.4f)
 			{
 				bumped = true;

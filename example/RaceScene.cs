@@ -37,7 +37,7 @@ public class RaceScene
 		manager.AddComponent<IRDSStatistics>();
 		var cam = Add<IRDSCarCamera>(manager, "Main_Camera");
 		cam.viewDistances = new float[] { 6f, 0.4f, 0.1f };
-		cam.distance = 6f;
+		cam.gameObject.AddComponent<SmoothFollow>().distance = 6f;
 		Add<MeshRenderer>(Node(manager, "RaceTrackPositionsRollingStart"), "Waypoint_0");
 		GameObject centre = Node(manager, "TrackCenter");
 		for (int i = 0; i < 8; i++) Node(centre, "Waypoint" + i).transform.position = new Vector3(0, 0, 100 * i);
@@ -275,6 +275,42 @@ public class RaceScene
 		EngineLoop.RunFrame(frame);
 		car.transform.position = park;
 		EngineLoop.RunFrame(frame);
+	}
+
+	public static Material Livery(carModifier car)
+	{
+		return car.transform.Find("Body/MainBody/Center/F14T_RIGGED/F14TEXTERIOR_LOD0/LOD_0").GetComponent<MeshRenderer>().sharedMaterial;
+	}
+
+	carModifier AtPosition(int position)
+	{
+		return cars.Find(c => c.GetComponent<IRDSCarControllerAI>().racePosition == position);
+	}
+
+	// Seconds between the player and another car, from each car's progress in laps and its lap time: since that car
+	// passed the player's point, or until it reaches it.
+	float Gap(carModifier car, float[] progress, float[] lapTime)
+	{
+		int i = cars.IndexOf(car);
+		return System.Math.Abs(progress[0] - progress[i]) * lapTime[i];
+	}
+
+	// As the racing plug-in does when the player passes the sector-one line: the gaps to the cars just behind and just
+	// ahead in the race, with their livery colours.
+	public void ShowGaps(float[] progress, float[] lapTime)
+	{
+		int position = player.GetComponent<IRDSCarControllerAI>().racePosition;
+		carModifier behind = AtPosition(position + 1), ahead = AtPosition(position - 1);
+		if (behind != null) hud.onShowGapWithNext(Gap(behind, progress, lapTime), behind.GetComponent<IRDSCarControllerAI>(), Livery(behind).color);
+		if (ahead != null) hud.onShowGapWithPrev(Gap(ahead, progress, lapTime), ahead.GetComponent<IRDSCarControllerAI>(), Livery(ahead).color);
+	}
+
+	// As the plug-in's DRS detection does when the player passes the detector: from lap 2, within 1 s of the car ahead.
+	public void DetectDrs(float[] progress, float[] lapTime)
+	{
+		var ai = player.GetComponent<IRDSCarControllerAI>();
+		carModifier ahead = AtPosition(ai.racePosition - 1);
+		if (ahead != null && ai.GetLap() >= 2 && Gap(ahead, progress, lapTime) <= 1f) hud.onDrsCanBeEnabled();
 	}
 
 	// Drives a car into the back of the car ahead at the given closing speed, on a stretch clear of the triggers,

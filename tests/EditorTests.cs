@@ -226,14 +226,10 @@ public class EditorTests
 	[Fact]
 	public void Job44_SmoothFollowDistanceToCarCamera()
 	{
-		Race.Fresh();
-		var g = Node("cam");
-		var c = g.AddComponent<IRDSCarCamera>();
-		var s = g.AddComponent<SmoothFollow>();
-		s.distance = 7.5f;
-		Frames();
-		s.distance = 3; Frames();
-		Assert.Equal(7.5f, c.distance);
+		var c = Race.Start().hud.targetCam;
+		Assert.Equal(6f, c.distance);
+		c.GetComponent<SmoothFollow>().distance = 3; Frames();
+		Assert.Equal(6f, c.distance);
 	}
 
 	[Fact]

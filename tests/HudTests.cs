@@ -335,19 +335,19 @@ public class HudTests
 	public void Job21_GapToCarsAheadAndBehind()
 	{
 		StartRace();
-		var o = s.cars[2].GetComponent<IRDSCarControllerAI>();
 		var tw = h.gapAfter.transform.parent.GetComponent<TweenScale>();
+		float[] progress = { .5f, .48f, 0, 0, .49f, 0 }, lapTime = { 60, 61.7f, 60, 60, 50, 60 };
 		Run(1.1f);
 		Assert.False(tw.enabled);
-		h.onShowGapWithPrev(1, o, Color.red);
-		h.onShowGapWithNext(1.234f, o, new Color(0, 0, 1, .5f));
-		Assert.Equal("3 COR 1.23 ", Texts(h.posAfter, h.nameAfter, h.gapAfter, h.gapBefore));
+		RaceScene.Livery(s.cars[1]).color = new Color(0, 0, 1, .5f);
+		s.ShowGaps(progress, lapTime);
+		Assert.Equal("2 BAS 1.23 ", Texts(h.posAfter, h.nameAfter, h.gapAfter, h.gapBefore));
 		Assert.Equal(new Color(0, 0, 1), h.colorAfter.color);
 		Assert.True(tw.enabled);
+		s.cars[5].GetComponent<IRDSCarControllerAI>().racePosition = 1;
 		OnPlayer<IRDSCarControllerAI>().racePosition = 6;
-		h.onShowGapWithNext(9, o, Color.red);
-		h.onShowGapWithPrev(.5f, o, Color.red);
-		Assert.Equal("1.23 0.50 COR 3", Texts(h.gapAfter, h.gapBefore, h.nameBefore, h.posBefore));
+		s.ShowGaps(progress, lapTime);
+		Assert.Equal("1.23 0.50 EME 5", Texts(h.gapAfter, h.gapBefore, h.nameBefore, h.posBefore));
 	}
 
 	[Fact]
@@ -355,7 +355,10 @@ public class HudTests
 	{
 		StartRace();
 		Assert.Equal(h.drsOff, h.drsIcon.color);
-		h.onDrsCanBeEnabled();
+		s.cars[1].GetComponent<IRDSCarControllerAI>().racePosition = 1;
+		OnPlayer<IRDSCarControllerAI>().racePosition = 2;
+		OnPlayer<IRDSCarControllerAI>().SetLap(2);
+		s.DetectDrs(new[] { 1.25f, 1.26f, 0, 0, 0, 0 }, Enumerable.Repeat(60f, 6).ToArray());
 		Assert.Equal(Color.white, h.drsIcon.color);
 	}
 
