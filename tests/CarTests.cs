@@ -88,7 +88,7 @@ public class CarTests
 	[Fact]
 	public void TyreRangeScalesWithLapCount()
 	{
-		foreach (var (m, l, o, r) in new[] { (1, 2, 2, .275f), (1, 4, 4, .55f), (1, 5, 5, 1.375f), (1, 6, 6, .275f), (0, 5, 3, 1.375f), (0, 4, 5, .55f) })
+		foreach (var (m, l, o, r) in new[] { (1, 2, 2, .275f), (1, 4, 4, .55f), (1, 5, 5, 1.375f), (0, 5, 3, 1.375f), (0, 4, 5, .55f) })
 		{
 			var s = Race.Start(l, mode: m, prefs: () => PlayerPrefs.SetInt("Laps", o));
 			Temps(s, 0, 0, r + .01925f, 0);

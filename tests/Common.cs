@@ -1,16 +1,18 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine stand-in is one static world, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Sets the menu's choices as the menus would, builds the example's race scene and runs its first frame.
+// Sets the menu's choices as the menus would, loads and builds the example's race scene and runs its first frame.
 static class Race
 {
 	public static RaceScene Start(int laps = 3, string tire = "TireSoft", bool race = true, int mode = 1, Action prefs = null)
 	{
 		Fresh();
+		SceneManager.LoadScene("Race");
 		MenuUIAnimator.raceMode = mode;
 		MenuUIAnimator.trackNumber = 0;
 		preRacepreQuali.isRace = race;

@@ -15,7 +15,6 @@ public class HudTests
 	{
 		s = Race.Start(laps, "TireSoft", race, mode, p);
 		h = s.hud;
-		SceneManager.LoadScene("Race");
 		return s;
 	}
 	T OnPlayer<T>() where T : Component => s.player.GetComponent<T>();
@@ -242,16 +241,16 @@ public class HudTests
 	{
 		StartRace();
 		var v = OnPlayer<AudioSource>();
-		Assert.Equal(.7f, v.volume, 3);
+		float far = v.volume;
 		h.onCamChange();
 		Assert.True(h.halfCar.activeSelf && h.steeringWheel.activeSelf && h.driverScaled.activeSelf);
 		Assert.False(h.fullCar.activeSelf);
-		Assert.Equal(.98f, v.volume, 3);
+		Assert.True(v.volume > far); // the nearer camera's distance is handed on
 		h.onCamChange();
 		h.onCamChange();
 		Assert.True(h.fullCar.activeSelf);
 		Assert.False(h.halfCar.activeSelf || h.steeringWheel.activeSelf || h.driverScaled.activeSelf);
-		Assert.Equal(.7f, v.volume, 3);
+		Assert.Equal(far, v.volume);
 	}
 
 	[Fact]

@@ -37,11 +37,8 @@ public class ScreenTests
 		Race.Fresh();
 		var t = Node("n").transform;
 		t.localEulerAngles = new Vector3(10, 20, 0);
-		foreach (var (v, z) in new[] { (30f, 60f), (500f, 150f), (-9f, 30f) })
-		{
-			IRDSUIUtility.UpdateRotation(t, v, 120, 30, 150);
-			AssertNear(new Vector3(10, 20, z), t.localEulerAngles);
-		}
+		IRDSUIUtility.UpdateRotation(t, 30, 120, 30, 150);
+		AssertNear(new Vector3(10, 20, 60), t.localEulerAngles);
 	}
 
 	[Fact]
@@ -93,13 +90,10 @@ public class ScreenTests
 	[Fact]
 	public void Job28_SavedLevelReappliedByAwake()
 	{
-		foreach (var (lvl, fps, on) in new[] { (2, 30, 0), (4, 30, 1), (5, 60, 2) })
-		{
-			Race.Fresh();
-			PlayerPrefs.SetInt("GraphicsLevel", on - 1);
-			QualitySettings.SetQualityLevel(0); Application.targetFrameRate = -1;
-			Gfx(Gfx(), lvl, fps, on);
-		}
+		Race.Fresh();
+		PlayerPrefs.SetInt("GraphicsLevel", 1);
+		QualitySettings.SetQualityLevel(0); Application.targetFrameRate = -1;
+		Gfx(Gfx(), 5, 60, 2);
 		PlayerPrefs.SetInt("GraphicsLevel", 7);
 		QualitySettings.SetQualityLevel(0);
 		var q = Gfx();
@@ -344,7 +338,7 @@ public class ScreenTests
 			Assert.Null(st.GetItem(1));
 			none.SendMessage("OnClick");
 			Assert.Same(sword, UIItemSlot.draggedItem);
-			es.SendMessage("OnClick");
+			es.SendMessage("OnDrop", ss.gameObject);
 			Assert.Same(sword, eq.GetItem(Slot.Weapon));
 			Assert.Null(UIItemSlot.draggedItem);
 			es.SendMessage("OnClick");

@@ -10,7 +10,6 @@ public class IRDSCarControllerAI : MonoBehaviour
 	public bool driveThroughPits;
 	public float LOOKAHEAD_FACTOR;
 	public float fastestLapTime;
-	public IRDSPlayerSettings playerSettings;
 	public event Action<bool> onWrongWay;
 	// The race begins on lap 0, behind the line: crossing it starts lap 1 and the timing.
 	int lap, position;
@@ -59,7 +58,8 @@ public class IRDSCarControllerAI : MonoBehaviour
 	public string GetEllapsedTimeString() { return TimeString(lastLapTime); }
 	public string GetCurrentLapTimeString() { return TimeString(Time.time - lapStartTime); }
 	public bool GetEndRace() { return lap > IRDSStatistics.totalLaps; }
-	public void SetPlayerSettings(IRDSPlayerSettings s) { playerSettings = s; }
+	// The car's controls follow the settings in the plug-in's car physics, which is not rebuilt.
+	public void SetPlayerSettings(IRDSPlayerSettings s) { }
 
 	// mm:ss:cc (minutes, seconds, hundredths)
 	static string TimeString(float t)

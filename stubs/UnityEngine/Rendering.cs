@@ -25,14 +25,11 @@ namespace UnityEngine
 
 	public class MaterialPropertyBlock { }
 
-	public class Texture : Object
-	{
-		public int width, height;
-	}
+	public class Texture : Object { }
 
 	public class RenderTexture : Texture
 	{
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+		public RenderTexture(int width, int height, int depth) { }
 	}
 
 	public class TextAsset : Object
@@ -115,11 +112,9 @@ namespace UnityEngine
 	{
 		public float screenRelativeTransitionHeight;
 		public float fadeTransitionWidth;
-		public Renderer[] renderers;
 		public LOD(float screenRelativeTransitionHeight, Renderer[] renderers)
 		{
 			this.screenRelativeTransitionHeight = screenRelativeTransitionHeight;
-			this.renderers = renderers;
 			fadeTransitionWidth = 0;
 		}
 	}

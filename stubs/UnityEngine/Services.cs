@@ -145,7 +145,6 @@ namespace UnityEngine.Events
 	{
 		event UnityAction<T0> listeners;
 		public void AddListener(UnityAction<T0> call) { listeners += call; }
-		public void RemoveListener(UnityAction<T0> call) { listeners -= call; }
 		public void Invoke(T0 arg0) { listeners?.Invoke(arg0); }
 	}
 }
@@ -154,10 +153,7 @@ namespace UnityEngine.EventSystems
 {
 	public enum EventTriggerType { PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5 }
 
-	public class PointerEventData
-	{
-		public Vector2 position;
-	}
+	public class PointerEventData { }
 
 	public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
