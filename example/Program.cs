@@ -46,9 +46,10 @@ public static class Program
 		bool lightsOut = false, bumped = false;
 		float nextGauges = 10f;
 
+		bool Crossed(float before, float now, float at) => Math.Floor(before - at) != Math.Floor(now - at);
+
 		while (SceneManager.GetActiveScene().name != "RaceResults" && Time.time < 600f)
 		{
-			bool Crossed(float before, float now, float at) => Math.Floor(before - at) != Math.Floor(now - at);
 			float playerBefore = progress[0];
 			for (int i = 0; i < scene.cars.Count; i++)
 			{
