@@ -110,7 +110,6 @@ namespace UnityEngine
 			var m = new N.Matrix4x4(x.x, x.y, x.z, 0, y.x, y.y, y.z, 0, z.x, z.y, z.z, 0, 0, 0, 0, 1);
 			return From(N.Quaternion.CreateFromRotationMatrix(m));
 		}
-
 	}
 
 	public struct Color
