@@ -38,7 +38,8 @@ public class MakeGameObjectsLookAt : MonoBehaviour {
 				pal.transform.eulerAngles = new Vector3(-90f,(pal.transform.eulerAngles.y-90f),0f);
 			}
 			float randomOffset = Random.Range(-0.3f,3f);
-			pal.transform.localScale = pal.transform.localScale*Random.value;
+			// The -90 pitch turns local z upward, so the offset varies each building's height.
+			pal.transform.localScale = new Vector3(pal.transform.localScale.x, pal.transform.localScale.y, pal.transform.localScale.z + randomOffset);
 		}
 	}
 	void changeMat () {
@@ -46,7 +47,7 @@ public class MakeGameObjectsLookAt : MonoBehaviour {
 		for (int i = 0; i < allR.Length; i++) {
 			// Matching is by material name only, and the shared asset is replaced on each
 			// renderer.
-			if (allR[i].sharedMaterial.name == "Tex_2") {
+			if (allR[i].sharedMaterial != null && allR[i].sharedMaterial.name == "Tex_2") {
 				allR[i].sharedMaterial = dubaiNight;
 			}
 		}

@@ -39,6 +39,7 @@ public class PopulateField : MonoBehaviour
 		
 		// Raycast a squared pattern covering the object to be used to place bushes
 		float stepSize = (objectMin.x - objectMax.x) / pointPerSide;
+		float stepSizeZ = (objectMin.z - objectMax.z) / pointPerSide;
 		float randomBushes = stepSize * 2;
 
 		float[,] testedPoints = new float[pointPerSide, pointPerSide];
@@ -53,7 +54,7 @@ public class PopulateField : MonoBehaviour
 				// 0.5.
 				testedPoints[i, j] = 0.5f;
 				rayTestCoordinates.x = objectMax.x + i * stepSize;
-				rayTestCoordinates.z = objectMax.z + j * stepSize;
+				rayTestCoordinates.z = objectMax.z + j * stepSizeZ;
 				ray.origin = rayTestCoordinates;
 				if(GetComponent<Collider>().Raycast(ray, out hit, rayLength)) { //You hit the surface
 					testedPoints[i, j] = 1;
@@ -97,13 +98,13 @@ public class PopulateField : MonoBehaviour
 	
 		// Spawn bushes
 		while(count > 0){
-			for (int i = 0; i < pointPerSide; i++) 
+			for (int i = 0; i < pointPerSide && count > 0; i++) 
 			{
-				for (int j = 0; j < pointPerSide; j++) 
+				for (int j = 0; j < pointPerSide && count > 0; j++) 
 				{
 					// Jitter spans minus one step to plus one step around each grid point.
 					rayTestCoordinates.x = objectMax.x + i * stepSize - stepSize + Random.value*randomBushes;
-					rayTestCoordinates.z = objectMax.z + j * stepSize - stepSize + Random.value*randomBushes;
+					rayTestCoordinates.z = objectMax.z + j * stepSizeZ - stepSizeZ + Random.value*stepSizeZ*2;
 					ray.origin = rayTestCoordinates;
 					
 					

@@ -140,13 +140,13 @@ public class Statistics : MonoBehaviour
         currentSpeed.value = actualMaxSpeed / absoluteMaxSpeed;
         upgradeSpeed.value = actualMaxSpeed / absoluteMaxSpeed;
         maxAcceBar.value = maxAcceleration / absoluteAcceleration;
-        // Acceleration and nitro bars divide by the car's own maximum, but speed divides by the
-        // absolute maximum, so the bars have different scales.
-        currentAcce.value = actualAcceleration / maxAcceleration;
-        upgradeAcce.value = actualAcceleration / maxAcceleration;
+        // Every bar divides by the absolute maximum, so the current bar and the max bar share one
+        // scale.
+        currentAcce.value = actualAcceleration / absoluteAcceleration;
+        upgradeAcce.value = actualAcceleration / absoluteAcceleration;
         maxNitroBar.value = maxNitro / absoluteNitro;
-        currentNitro.value = actualNitro / maxNitro;
-        upgradeNitro.value = actualNitro / maxNitro;
+        currentNitro.value = actualNitro / absoluteNitro;
+        upgradeNitro.value = actualNitro / absoluteNitro;
     }
 
     void upgradeGainValues()
@@ -217,10 +217,10 @@ public class Statistics : MonoBehaviour
     public void onOpenColorButtons()
     {
         colorButton.GetComponentInChildren<UISprite>().color = paints[0];
+        Pos = 0f;
         for (int i = 1; i < paints.Length; i++)//since i =  0 will be the same color as ours
         {
-            // Pos is never reset, so opening the picker again places the new buttons further to
-            // the right.
+            // Pos restarts at 0 each time the picker opens, so the buttons take the same places.
             Pos += 120f;
             // The new button is parented like the original and then offset 120 units per paint
             // along x.

@@ -70,6 +70,9 @@ public class EditorTests
 		Frames();
 		m.done = m.cmat = true; Frames();
 		Assert.False(m.done || m.cmat);
+		// issue 19 find 12: the footprint stays and the height changes by the offset
+		Assert.Equal((1f, 1f), (a.localScale.x, a.localScale.y));
+		Assert.InRange(a.localScale.z, .7f, 4);
 		// facing the centre: yaw 180 (+180 -> 0) for Pal01, yaw 270 (-90 -> 180) for Pal04
 		Rot(new Vector3(-90, 0, 0), a);
 		Rot(new Vector3(-90, 180, 0), b);
@@ -78,7 +81,7 @@ public class EditorTests
 		Assert.Same(tex1, r2.sharedMaterial);
 	}
 
-	static GameObject[] Field(int level, bool refl, int gfx, out PopulateField p)
+	static GameObject[] Field(int level, bool refl, int gfx, out PopulateField p, int count = 20, float depth = 10)
 	{
 		Race.Fresh();
 		Application.loadedLevel = level;
@@ -86,9 +89,9 @@ public class EditorTests
 		var b = Node("Bush"); b.tag = "b"; Resources.Register("b", b);
 		var f = Node("F", null, false);
 		f.transform.position = Vector3.up;
-		f.AddComponent<BoxCollider>().size = new Vector3(10, 2, 10);
+		f.AddComponent<BoxCollider>().size = new Vector3(10, 2, depth);
 		p = f.AddComponent<PopulateField>();
-		p.bush = b; p.bushesCount = 20; p.isReflective = refl;
+		p.bush = b; p.bushesCount = count; p.isReflective = refl;
 		f.SetActive(true);
 		return Tagged(refl ? "riflettenti" : "b");
 	}
@@ -98,8 +101,8 @@ public class EditorTests
 	{
 		var bs = Field(0, false, 0, out var p);
 		Assert.Equal(10, p.bushesCount);
-		// one bush per jittered grid point that hits the box: a whole 100x100 pass (edge points can miss)
-		Assert.InRange(bs.Length, 99 * 99, 100 * 100);
+		// issue 19 find 7: the halved count, not a whole 100x100 pass
+		Assert.Equal(10, bs.Length);
 		Assert.All(bs, g =>
 		{
 			var t = g.transform;
@@ -109,6 +112,10 @@ public class EditorTests
 		});
 		var y = bs[0].transform;
 		Assert.Equal((y.localScale.x - 1) * 360, y.eulerAngles.y, 1);
+		// issue 19 find 9: a field four times deeper than wide is covered along its whole depth
+		bs = Field(0, false, 0, out _, 20000, 40);
+		Assert.Equal(10000, bs.Length);
+		Assert.InRange(bs.Max(g => g.transform.position.z), 19, 20);
 	}
 
 	[Fact]

@@ -420,6 +420,10 @@ public class HudTests
 		Run(5.2f);
 		Assert.True(PlayerPrefs.HasKey("qualiTimeChamp"));
 		Assert.Equal("QualiResults", Scene);
+		// issue 19 find 10: the results are loaded once, not once for every frame the wheel is lost
+		SceneManager.LoadScene("Race");
+		Run(1);
+		Assert.Equal("Race", Scene);
 	}
 
 	[Fact]
@@ -429,11 +433,13 @@ public class HudTests
 		h.onPause();
 		h.toMainMenu();
 		Frame();
-		Assert.Equal(("MainMenu", "loadingScene", 1f), (MenuUIAnimator.sceneToLoad, Scene, Time.timeScale));
+		// issue 19 find 6: leaving a paused race brings the sound back
+		Assert.Equal(("MainMenu", "loadingScene", 1f, 1f), (MenuUIAnimator.sceneToLoad, Scene, Time.timeScale, AudioListener.volume));
 		Assert.True(s.track == null);
 		SceneManager.LoadScene("Race");
+		h.onPause();
 		h.ResetRace();
-		Assert.Equal(("Race", "loadingScene"), (MenuUIAnimator.sceneToLoad, Scene));
+		Assert.Equal(("Race", "loadingScene", 1f), (MenuUIAnimator.sceneToLoad, Scene, AudioListener.volume));
 		h.playerLap.text = "Lap 3/5";
 		h.onSubtractLap();
 		Assert.Equal("Lap 2/5", h.playerLap.text);
@@ -449,8 +455,11 @@ public class HudTests
 		Assert.False(h.pauseUI.activeSelf);
 		Assert.Equal(1, Time.timeScale);
 		StartRace(mode: 3);
+		h.onPause();
 		h.GiveUp();
 		Assert.Equal("TimeAttackResults", Scene);
+		// issue 19 finds 8 and 6: giving up a paused time attack restarts time and sound
+		Assert.Equal((1f, 1f), (Time.timeScale, AudioListener.volume));
 		Assert.False(PlayerPrefs.HasKey("raceResult"));
 		SceneManager.LoadScene("Race");
 		h.toMainMenu();

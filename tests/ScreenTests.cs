@@ -145,18 +145,25 @@ public class ScreenTests
 		Assert.Equal(new Color(.8823529f, .87058824f, .87058824f, 1), s.StripesMat.color);
 		s.onCloseColor(); Frames();
 		Assert.Single(Tagged("colorButton"));
+		// issue 19 find 11: reopening the picker puts the buttons back in the same places
+		s.onOpenColorButtons();
+		Assert.Equal("10 130 250 370", Floats(Tagged("colorButton").Select(b => b.transform.localPosition.x).ToArray()));
 	}
 
 	[Fact]
 	public void Job29_NoSavesFirstUpgradeAndCar12Stripes()
 	{
 		var s = Garage(12, 0);
+		s.maxAcceleration = 4000; s.actualAcceleration = 3800;
 		Frames();
 		Assert.Equal(Color.white, s.LiveryMat.color);
 		Assert.Equal("B", s.carClassLabel.text);
 		s.improveSpeed();
 		Assert.Equal("0.6", Floats(s.currentSpeed.value));
 		Assert.Equal(new[] { 2, 1, 1 }, PlayerPrefsX.GetIntArray("12up"));
+		// issue 19 find 5: near its own maximum the car's bar sits under the max bar (0.8) and an upgrade raises it
+		s.improveAcceleration();
+		Assert.Equal("0.768", Floats(s.currentAcce.value));
 		// issue 12 mend 6: a second purchase goes one more step, where reopening at level 3 puts the bar (0.7, as above)
 		s.improveSpeed();
 		Assert.Equal("0.7", Floats(s.currentSpeed.value));

@@ -1159,7 +1159,11 @@ namespace IRDS.UI
             {
                 transform.GetChild(i).gameObject.SetActive(false);
             }
-            StartCoroutine(LoadAsyncQualiResult());
+            if (!startedLoading)
+            {
+                StartCoroutine(LoadAsyncQualiResult());
+                startedLoading = true;
+            }
         }
 
         /// <summary>
@@ -1432,8 +1436,8 @@ namespace IRDS.UI
         }
         #region secondarysceneFuncs
         /// <summary>
-        /// Time.timeScale is global and persists across scene loads, so a paused game must reset it
-        /// to 1.
+        /// Time.timeScale and AudioListener.volume are global and persist across scene loads, so a
+        /// paused game must reset them to 1.
         /// </summary>
         public void toMainMenu()
         {
@@ -1447,6 +1451,7 @@ namespace IRDS.UI
             else
                 UnityEngine.SceneManagement.SceneManager.LoadScene("TimeAttackResults");
             Time.timeScale = 1f;
+            AudioListener.volume = 1f;
         }
         /// <summary>
         /// Reloads the current scene through the loading scene.
@@ -1456,6 +1461,7 @@ namespace IRDS.UI
             AndroidAdMob.Client.ShowInterstitialAd();
             Destroy(GameObject.Find("3DTRACK"));
             Time.timeScale = 1f;
+            AudioListener.volume = 1f;
             MenuUIAnimator.sceneToLoad = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
             UnityEngine.SceneManagement.SceneManager.LoadScene("loadingScene");
         }
@@ -1476,6 +1482,7 @@ namespace IRDS.UI
             {
                 pauseUI.SetActive(false);
                 Time.timeScale = 1f;
+                AudioListener.volume = 1f;
                 if (!isQuali)
                 {
                     prepareFinalStandings(true);
@@ -1485,6 +1492,8 @@ namespace IRDS.UI
             }
             else
             {
+                Time.timeScale = 1f;
+                AudioListener.volume = 1f;
                 UnityEngine.SceneManagement.SceneManager.LoadScene("TimeAttackResults");
             }
         }
