@@ -69,6 +69,10 @@ public class HudTests
 		Assert.Equal("~8 Laps ~15 Laps ~25 Laps ~30 Laps ~40 Laps", Texts(s.pitLabels));
 		Tyres(.70675f); // half of Soft's five-lap range 0.275 * 5 + 0.0385, scaled once
 		AssertColour(1, 1, h.radFL);
+		// issue 19 find 4 (mended with issue 7's key names): a championship reads "LapsChamp" and scales once too
+		StartRace(5, mode: 0);
+		Tyres(.70675f);
+		AssertColour(1, 1, h.radFL);
 		StartRace(p: () => PlayerPrefs.DeleteKey("Laps"));
 		Assert.Equal("~4 Laps ~7 Laps ~10 Laps ~15 Laps ~30 Laps", Texts(s.pitLabels));
 		Tyres(.29425f); // half of 0.275 * 2 + 0.0385
