@@ -1,5 +1,5 @@
 using UnityEngine;
-using RDS;
+using IRDS;
 
 /// <summary>
 /// Applies and saves the chosen quality tier, stored under "GraphicsLevel" as -1 low, 0 mid or 1

@@ -1,8 +1,6 @@
 // Stand-in for the IRDS racing plug-in's car physics: drivetrain, wheels, input and aero as plain state that the host sets.
 using UnityEngine;
 
-namespace RDS { }
-
 public class IRDSDrivetrain : MonoBehaviour
 {
 	public float Rpm;
