@@ -62,8 +62,7 @@ public class Statistics : MonoBehaviour
         // the same order.
         if (PlayerPrefs.HasKey(thisColPrefName))
         {
-            float[] thisColor = new float[4];//red, green, blue, alpha
-            thisColor = PlayerPrefsX.GetFloatArray(thisColPrefName);
+            float[] thisColor = PlayerPrefsX.GetFloatArray(thisColPrefName);//red, green, blue, alpha
             LiveryMat.color = new Color(thisColor[0], thisColor[1], thisColor[2], thisColor[3]);
         }
         carClassBadge = GameObject.Find("CarClassBadge").GetComponent<UISprite>();

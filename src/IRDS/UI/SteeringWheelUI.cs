@@ -15,7 +15,6 @@ namespace IRDS.UI
         void Start()
         {
             thisDT = GetComponent<IRDSDrivetrain>();
-            IRDSDrivetrain thisDT2 = FindObjectOfType<IRDSDrivetrain>();
         }
         void Update()
         {

@@ -164,8 +164,8 @@ namespace IRDS.UI
 			transform.Find("CameraViews").transform.Find("ExteriorViewN").GetComponent<IRDSCameraPosition>().RotationDamping = 50.00f;
 
 			//nice lowering
-			transform.Find("WheelFR3").Find("Tire").Find("TireLOD0").localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-			transform.Find("WheelFL4").Find("Tire").Find("TireLOD0").localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+			transform.Find("WheelFR3").Find("Tire").Find("TireLOD0").localPosition = Vector3.zero;
+			transform.Find("WheelFL4").Find("Tire").Find("TireLOD0").localPosition = Vector3.zero;
 
 			tiresRenderers = new MeshRenderer[4];
 
@@ -655,7 +655,6 @@ namespace IRDS.UI
 		}
 		private void onChangeSteerHelp(bool autob)
 		{
-			IRDSPlayerControls ipc = GetComponent<IRDSPlayerControls>();
 			if (autob == false)
 			{
 				GetComponent<IRDSCarControllInput>().SetSteerHelpFactor(0.01f);

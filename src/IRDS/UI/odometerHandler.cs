@@ -269,7 +269,7 @@ namespace IRDS.UI
             }
 
             wwayOb = Instantiate(Resources.Load("WrongWay") as GameObject);
-            wwayOb.transform.parent = (transform.parent);
+            wwayOb.transform.parent = transform.parent;
             wwayOb.transform.localPosition = new Vector3(0, 180, 0);
             wwayOb.transform.localScale = Vector3.one;
             wwayOb.SetActive(false);
@@ -542,14 +542,14 @@ namespace IRDS.UI
                 // stored 0 means no record yet, so 99999 lets any real lap win.
                 if (IRDSStatistics.CurrentCar.fastestLapTime > 40)
                 {
-                    float myPrefs = PlayerPrefs.GetFloat(MenuUIAnimator.trackNumber.ToString() + "" + "lap");
+                    float myPrefs = PlayerPrefs.GetFloat(MenuUIAnimator.trackNumber.ToString() + "lap");
                     if (myPrefs == 0)
                     {
                         myPrefs = 99999;
                     }
                     if (IRDSStatistics.CurrentCar.fastestLapTime < myPrefs)
                     {
-                        PlayerPrefs.SetFloat(MenuUIAnimator.trackNumber.ToString() + "" + "lap", IRDSStatistics.CurrentCar.fastestLapTime);
+                        PlayerPrefs.SetFloat(MenuUIAnimator.trackNumber.ToString() + "lap", IRDSStatistics.CurrentCar.fastestLapTime);
                         setFastestLap(IRDSStatistics.CurrentCar.fastestLapTime);
                     }
                 }
@@ -983,9 +983,9 @@ namespace IRDS.UI
                 case 1:
                     if (IRDSStatistics.CurrentCar.GetEndRace())
                     {
-                        // The bool cast is Unity's check that the component exists and has not
+                        // The implicit bool is Unity's check that the component exists and has not
                         // been destroyed.
-                        if ((bool)myCarMod.GetComponent<damageLogic>())
+                        if (myCarMod.GetComponent<damageLogic>())
                         {
                             myCarMod.GetComponent<damageLogic>().enabled = false;
                         }
@@ -1196,7 +1196,7 @@ namespace IRDS.UI
 
         public void disableWrongWayAlert()
         {
-            if((bool)wwayOb)
+            if(wwayOb)
             {
                 wwayOb.SetActive(false);
             }
