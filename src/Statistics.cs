@@ -168,8 +168,8 @@ public class Statistics : MonoBehaviour
 
     public void improveSpeed()
     {
-        int whichString = 0;
-        improveValues(whichString);
+        int whichField = 0;
+        improveValues(whichField);
         // This sets the bar to the gain target; it must run before upgradeGainValues recomputes
         // the target from the new value.
         currentSpeed.value += (gainSpeed - currentSpeed.value);
@@ -178,16 +178,16 @@ public class Statistics : MonoBehaviour
 
     public void improveAcceleration()
     {
-        int whichString = 1;
-        improveValues(whichString);
+        int whichField = 1;
+        improveValues(whichField);
         currentAcce.value += gainAcc - currentAcce.value;
         upgradeGainValues();
     }
 
     public void improveNitro()
     {
-        int whichString = 2;
-        improveValues(whichString);
+        int whichField = 2;
+        improveValues(whichField);
         currentNitro.value += gainNitro - currentNitro.value;
         upgradeGainValues();
     }

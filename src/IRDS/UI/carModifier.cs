@@ -81,12 +81,12 @@ namespace IRDS.UI
 
 		private bool oldAutoBr;
 		private float oldBrInput;
-		public void setTireRange(string String)
+		public void setTireRange(string tireName)
 		{
 			string[] tipo = new string[] { "TireMegaSoft", "TirePlusSoft", "TireSoft", "TireMedium", "TireHard" };
 			for (int i = 0; i < tipo.Length; i++)
 			{
-				if (tipo[i] == String)
+				if (tipo[i] == tireName)
 				{
 					chosenTire = i;
 					pitTyre = tipo[i];

@@ -220,12 +220,12 @@ namespace IRDS.UI
         /// chosenTire at its previous value, which is 0 at first. Example: "TireSoft" gives 0.275 +
         /// 0.0385 = 0.3135.
         /// </summary>
-        public void setTireRange(string String)
+        public void setTireRange(string tireName)
         {
             string[] myTires = new string[] { "TireMegaSoft", "TirePlusSoft", "TireSoft", "TireMedium", "TireHard" };
             for (int i = 0; i < myTires.Length; i++)
             {
-                if (myTires[i] == String)
+                if (myTires[i] == tireName)
                 {
                     chosenTire = i;
                 }
