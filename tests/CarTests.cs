@@ -16,7 +16,7 @@ public class CarTests
 	static void Temps(RaceScene s, params float[] t) { for (int i = 0; i < 4; i++) s.player.idsw[i].tyreTemp = t[i]; Frames(); }
 
 	[Fact]
-	public void Job01_CarSetUpGivesTyresVentsAndAiTyres()
+	public void CarSetUpGivesTyresVentsAndAiTyres()
 	{
 		var s = Race.Start(tire: "TireHard");
 		var p = s.player;
@@ -67,7 +67,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job02_TyreWearLowersGripPastRangeRearFollows()
+	public void TyreWearLowersGripPastRangeRearFollows()
 	{
 		// 3 laps: Soft range 0.275*2 = 0.55, decay 0.0385, fresh grip 2.0
 		var s = Race.Start();
@@ -97,7 +97,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job03_DrsZoneRemovesDragUntilThrottleLift()
+	public void DrsZoneRemovesDragUntilThrottleLift()
 	{
 		var s = Race.Start(race: false);
 		var p = s.player;
@@ -128,7 +128,7 @@ public class CarTests
 		var ar = Part<IRDSAerodynamicResistance>(s.player);
 		var inp = Part<IRDSCarControllInput>(s.player);
 		inp.throttleInput = 1;
-		// issue 12 mend 3: an AI car in the zone logs no error
+		// an AI car in the zone logs no error
 		Assert.Empty(SmallScene.Log(() => s.Pass(s.cars[1], z)));
 		s.Pass(s.player, z);
 		Assert.True(z.gameObject.activeSelf);
@@ -139,7 +139,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job04_AutoBrakeZoneCapsSpeedAndRestores()
+	public void AutoBrakeZoneCapsSpeedAndRestores()
 	{
 		var s = Race.Start(prefs: () => autoBrakeLogic.autoBrakeEnabled = true);
 		var p = s.player;
@@ -197,7 +197,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job05_PitStopFitsChosenTyresAndRepairsWings()
+	public void PitStopFitsChosenTyresAndRepairsWings()
 	{
 		var s = Race.Start();
 		var p = s.player;
@@ -249,7 +249,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job06_LapTriggersAdvanceLapOnceAndTellHud()
+	public void LapTriggersAdvanceLapOnceAndTellHud()
 	{
 		var s = Race.Start(5).Green();
 		var p = s.player;
@@ -274,7 +274,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job07_WrongWayBannerCountsDownAndClears()
+	public void WrongWayBannerCountsDownAndClears()
 	{
 		var s = Race.Start();
 		var ai = Part<IRDSCarControllerAI>(s.player);
@@ -303,7 +303,7 @@ public class CarTests
 		Assert.False(PlayerPrefs.HasKey("raceResult"));
 		Frames(.4f);
 		Assert.Equal(new[] { "1", "2", "3", "4", "5", "0" }, PlayerPrefsX.GetStringArray("raceResult"));
-		// issue 12 mend 2: the standings are saved once
+		// the standings are saved once
 		PlayerPrefs.DeleteKey("raceResult");
 		Frames();
 		Assert.False(PlayerPrefs.HasKey("raceResult"));
@@ -314,7 +314,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job08_LookAheadLoweredAndRestored()
+	public void LookAheadLoweredAndRestored()
 	{
 		var s = Race.Start();
 		var c = s.cars[1];
@@ -327,7 +327,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job09_TyresGetDirtyOnSandGrassAndClean()
+	public void TyresGetDirtyOnSandGrassAndClean()
 	{
 		var s = Race.Start();
 		var p = s.player;
@@ -341,7 +341,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job10_HeatDistortionShownOnlyAtLowSpeed()
+	public void HeatDistortionShownOnlyAtLowSpeed()
 	{
 		var s = Race.Start(prefs: () => PlayerPrefs.SetInt("GraphicsLevel", 1));
 		var rb = Part<Rigidbody>(s.player);
@@ -369,7 +369,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job48_BumpDamagesWingAndGivesDriveThroughHardHitLosesWheel()
+	public void BumpDamagesWingAndGivesDriveThroughHardHitLosesWheel()
 	{
 		var s = Race.Start().Green();
 		var h = s.hud;
@@ -397,7 +397,7 @@ public class CarTests
 	}
 
 	[Fact]
-	public void Job48_NothingDamagedAfterTheFinish()
+	public void NothingDamagedAfterTheFinish()
 	{
 		var s = Race.Start(1).Green();
 		s.Lap(s.player);

@@ -6,7 +6,7 @@ using static SmallScene;
 public class EditorTests
 {
 	[Fact]
-	public void Job37_AddMapRadarToRaceUI()
+	public void AddMapRadarToRaceUI()
 	{
 		var s = Race.Start();
 		var m = Add<AddMapTexture>("ed");
@@ -31,7 +31,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void Job38_LodFadeWidth()
+	public void LodFadeWidth()
 	{
 		Race.Fresh();
 		var g = Node("lod");
@@ -53,7 +53,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void Job39_BuildingsFaceCentreNightMaterial()
+	public void BuildingsFaceCentreNightMaterial()
 	{
 		Race.Fresh();
 		var m = Add<MakeGameObjectsLookAt>("centre");
@@ -70,7 +70,7 @@ public class EditorTests
 		Frames();
 		m.done = m.cmat = true; Frames();
 		Assert.False(m.done || m.cmat);
-		// issue 19 find 12: the footprint stays and the height changes by the offset
+		// the footprint stays and the height changes by the offset
 		Assert.Equal((1f, 1f), (a.localScale.x, a.localScale.y));
 		Assert.InRange(a.localScale.z, .7f, 4);
 		// facing the centre: yaw 180 (+180 -> 0) for Pal01, yaw 270 (-90 -> 180) for Pal04
@@ -97,11 +97,11 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void Job40_BushesOnFieldSurface()
+	public void BushesOnFieldSurface()
 	{
 		var bs = Field(0, false, 0, out var p);
 		Assert.Equal(10, p.bushesCount);
-		// issue 19 find 7: the halved count, not a whole 100x100 pass
+		// the halved count, not a whole 100x100 pass
 		Assert.Equal(10, bs.Length);
 		Assert.All(bs, g =>
 		{
@@ -112,14 +112,14 @@ public class EditorTests
 		});
 		var y = bs[0].transform;
 		Assert.Equal((y.localScale.x - 1) * 360, y.eulerAngles.y, 1);
-		// issue 19 find 9: a field four times deeper than wide is covered along its whole depth
+		// a field four times deeper than wide is covered along its whole depth
 		bs = Field(0, false, 0, out _, 20000, 40);
 		Assert.Equal(10000, bs.Length);
 		Assert.InRange(bs.Max(g => g.transform.position.z), 19, 20);
 	}
 
 	[Fact]
-	public void Job40_ReflectiveLevelsAndGraphicsOff()
+	public void ReflectiveLevelsAndGraphicsOff()
 	{
 		var bs = Field(15, true, 0, out _);
 		Assert.NotEmpty(bs);
@@ -146,7 +146,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void Job41_SnapMarkersToWaypoints()
+	public void SnapMarkersToWaypoints()
 	{
 		Race.Fresh();
 		Track(3, 50, 30);
@@ -182,7 +182,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void Job42_LightPolesAlongTrack()
+	public void LightPolesAlongTrack()
 	{
 		Race.Fresh();
 		Resources.Register("LightPole", Node("LightPole"));
@@ -198,7 +198,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void Job43_UvTools()
+	public void UvTools()
 	{
 		Race.Fresh();
 		var g = Node("uv");
@@ -224,14 +224,14 @@ public class EditorTests
 		e.alterUVTwo = true; Frames();
 		var mk = Object.FindObjectsOfType<Transform>().Where(x => x.localScale == Vector3.one * .1f).ToArray();
 		AssertNear(new Vector3(3, 10, 0), Assert.Single(mk).position);
-		// issue 12 mend 7: the labels and the marker are destroyed
+		// the labels and the marker are destroyed
 		e.distruttore = true; Frames();
 		Assert.Empty(Object.FindObjectsOfType<TextMesh>());
 		Assert.True(mk[0] == null);
 	}
 
 	[Fact]
-	public void Job44_SmoothFollowDistanceToCarCamera()
+	public void SmoothFollowDistanceToCarCamera()
 	{
 		var c = Race.Start().hud.targetCam;
 		Assert.Equal(6f, c.distance);
@@ -240,7 +240,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void Job45_EngineLayersTuned()
+	public void EngineLayersTuned()
 	{
 		Race.Fresh();
 		var d = Add<audioDebugger>("a");
@@ -256,7 +256,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void Job46_ScoreboardStartsAsleep()
+	public void ScoreboardStartsAsleep()
 	{
 		Race.Fresh();
 		var g = Node("tab", null, false);
@@ -268,7 +268,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void Job47_TriggerLogsTag()
+	public void TriggerLogsTag()
 	{
 		Race.Fresh();
 		var t = Node("trig");

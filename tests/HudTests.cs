@@ -39,11 +39,11 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job11_StartSetsUpTheHud()
+	public void StartSetsUpTheHud()
 	{
 		StartRace();
 		Assert.Equal("~4 Laps ~7 Laps ~10 Laps ~15 Laps ~30 Laps", Texts(s.pitLabels));
-		// issue 7 mend 2: the first Update finds the wheels and colours them
+		// the first Update finds the wheels and colours them
 		foreach (var w in new[] { h.radFL, h.radFR, h.radRL, h.radRR }) AssertColour(0, 1, w);
 		Assert.False(DrsDetector.activeSelf);
 		var c = OnPlayer<IRDSPlayerControls>();
@@ -63,13 +63,13 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job11_PitLabelsAndTyreRangeByLapCount()
+	public void PitLabelsAndTyreRangeByLapCount()
 	{
 		StartRace(5);
 		Assert.Equal("~8 Laps ~15 Laps ~25 Laps ~30 Laps ~40 Laps", Texts(s.pitLabels));
 		Tyres(.70675f); // half of Soft's five-lap range 0.275 * 5 + 0.0385, scaled once
 		AssertColour(1, 1, h.radFL);
-		// issue 19 find 4 (mended with issue 7's key names): a championship reads "LapsChamp" and scales once too
+		// a championship reads "LapsChamp" and scales once too
 		StartRace(5, mode: 0);
 		Tyres(.70675f);
 		AssertColour(1, 1, h.radFL);
@@ -80,7 +80,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job11_QualiStart()
+	public void QualiStart()
 	{
 		StartRace(race: false);
 		Assert.Equal("_", h.playerPosition.text);
@@ -95,7 +95,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job12_GaugesFollowTheCar()
+	public void GaugesFollowTheCar()
 	{
 		StartRace();
 		var d = OnPlayer<IRDSDrivetrain>();
@@ -117,7 +117,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job12_SpeedInMph()
+	public void SpeedInMph()
 	{
 		StartRace(p: () => PlayerPrefs.SetInt("speedUnit", 1));
 		OnPlayer<IRDSCarControllInput>().CarSpeed = 50;
@@ -126,7 +126,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job13_LapChangeShowsLapsAndOpensDrs()
+	public void LapChangeShowsLapsAndOpensDrs()
 	{
 		StartRace().Green();
 		s.Lap(s.player);
@@ -135,7 +135,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job13_LapUnder40sIsUndone()
+	public void LapUnder40sIsUndone()
 	{
 		StartRace().Green();
 		var ai = OnPlayer<IRDSCarControllerAI>();
@@ -148,7 +148,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job13_QualiAndPracticeLapLabels()
+	public void QualiAndPracticeLapLabels()
 	{
 		StartRace(race: false).Green();
 		s.Lap(s.player);
@@ -159,7 +159,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job14_PositionLabel()
+	public void PositionLabel()
 	{
 		StartRace();
 		var ai = OnPlayer<IRDSCarControllerAI>();
@@ -171,13 +171,13 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job15_TyreAndWingColoursAndLowTyreCall()
+	public void TyreAndWingColoursAndLowTyreCall()
 	{
 		StartRace();
 		var dl = OnPlayer<damageLogic>();
 		dl.frontWingDamage = .25f;
 		dl.rearWingDamage = 1;
-		// Soft at 3 laps: range 0.5885 (issue 7 mend 1: scaled once); rear wheels wear six times faster
+		// Soft at 3 laps: range 0.5885 (scaled once); rear wheels wear six times faster
 		Tyres(0, .29425f, .0490417f, .1f);
 		AssertColour(0, 1, h.radFL);
 		AssertColour(1, 1, h.radFR);
@@ -194,7 +194,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job16_TeamRadioCallWaitsForTheOneOnAir()
+	public void TeamRadioCallWaitsForTheOneOnAir()
 	{
 		StartRace();
 		var a = Radio;
@@ -216,7 +216,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job16_CallDuringLeadInWaitsForTheOneOnAir()
+	public void CallDuringLeadInWaitsForTheOneOnAir()
 	{
 		StartRace();
 		h.teamRadioBox(3);
@@ -229,7 +229,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job17_PitTyreChoice()
+	public void PitTyreChoice()
 	{
 		StartRace();
 		h.pitWindow.SetActive(true);
@@ -241,7 +241,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job18_CameraChangeCyclesModelsAndEngineVolume()
+	public void CameraChangeCyclesModelsAndEngineVolume()
 	{
 		StartRace();
 		var v = OnPlayer<AudioSource>();
@@ -258,7 +258,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job18_FavouriteViewReturnsAtStart()
+	public void FavouriteViewReturnsAtStart()
 	{
 		StartRace();
 		h.onCamChange();
@@ -271,7 +271,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job19_PauseAndResume()
+	public void PauseAndResume()
 	{
 		StartRace();
 		var g = h.rpmText.transform.parent.gameObject;
@@ -286,7 +286,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job19_TimeAttackBestLapSavedAndSubmitted()
+	public void TimeAttackBestLapSavedAndSubmitted()
 	{
 		StartRace(mode: 3).Green();
 		s.Lap(s.player);
@@ -302,7 +302,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job20_ControlSchemeAndTiltCamera()
+	public void ControlSchemeAndTiltCamera()
 	{
 		StartRace(p: () => PlayerPrefs.SetInt("actualControl", 0));
 		var c = OnPlayer<IRDSPlayerControls>();
@@ -325,7 +325,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job20_TiltChosenMidRaceRollsCamera()
+	public void TiltChosenMidRaceRollsCamera()
 	{
 		StartRace();
 		Input.acceleration = new Vector3(.25f, 0, 0);
@@ -335,7 +335,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job21_GapToCarsAheadAndBehind()
+	public void GapToCarsAheadAndBehind()
 	{
 		StartRace();
 		var tw = h.gapAfter.transform.parent.GetComponent<TweenScale>();
@@ -354,7 +354,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job22_DrsCanEnableIcon()
+	public void DrsCanEnableIcon()
 	{
 		StartRace();
 		Assert.Equal(h.drsOff, h.drsIcon.color);
@@ -366,7 +366,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job23_RaceEndSavesStandingsAndLoadsResults()
+	public void RaceEndSavesStandingsAndLoadsResults()
 	{
 		StartRace(1).Green();
 		s.Lap(s.player);
@@ -381,7 +381,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job23_PenaltiesReorderStandings()
+	public void PenaltiesReorderStandings()
 	{
 		try
 		{
@@ -398,7 +398,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job23_QualiEndSavesTimeAndLoadsQualiResults()
+	public void QualiEndSavesTimeAndLoadsQualiResults()
 	{
 		StartRace(1, false).Green();
 		s.Lap(s.player);
@@ -409,7 +409,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job23_LostWheelEndsRaceAsDnfOrAbortsQuali()
+	public void LostWheelEndsRaceAsDnfOrAbortsQuali()
 	{
 		StartRace().Green();
 		h.wheelFlew[1] = true;
@@ -424,20 +424,20 @@ public class HudTests
 		Run(5.2f);
 		Assert.True(PlayerPrefs.HasKey("qualiTimeChamp"));
 		Assert.Equal("QualiResults", Scene);
-		// issue 19 find 10: the results are loaded once, not once for every frame the wheel is lost
+		// the results are loaded once, not once for every frame the wheel is lost
 		SceneManager.LoadScene("Race");
 		Run(1);
 		Assert.Equal("Race", Scene);
 	}
 
 	[Fact]
-	public void Job24_MenuActions()
+	public void MenuActions()
 	{
 		StartRace();
 		h.onPause();
 		h.toMainMenu();
 		Frame();
-		// issue 19 find 6: leaving a paused race brings the sound back
+		// leaving a paused race brings the sound back
 		Assert.Equal(("MainMenu", "loadingScene", 1f, 1f), (MenuUIAnimator.sceneToLoad, Scene, Time.timeScale, AudioListener.volume));
 		Assert.True(s.track == null);
 		SceneManager.LoadScene("Race");
@@ -450,7 +450,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job24_GiveUp()
+	public void GiveUp()
 	{
 		StartRace();
 		h.onPause();
@@ -462,7 +462,7 @@ public class HudTests
 		h.onPause();
 		h.GiveUp();
 		Assert.Equal("TimeAttackResults", Scene);
-		// issue 19 finds 8 and 6: giving up a paused time attack restarts time and sound
+		// giving up a paused time attack restarts time and sound
 		Assert.Equal((1f, 1f), (Time.timeScale, AudioListener.volume));
 		Assert.False(PlayerPrefs.HasKey("raceResult"));
 		SceneManager.LoadScene("Race");
@@ -471,7 +471,7 @@ public class HudTests
 	}
 
 	[Fact]
-	public void Job25_SteeringWheelDisplay()
+	public void SteeringWheelDisplay()
 	{
 		StartRace();
 		var u = OnPlayer<SteeringWheelUI>();

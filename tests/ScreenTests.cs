@@ -32,7 +32,7 @@ static class SmallScene
 public class ScreenTests
 {
 	[Fact]
-	public void Job26_NeedleRotation()
+	public void NeedleRotation()
 	{
 		Race.Fresh();
 		var t = Node("n").transform;
@@ -42,7 +42,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job27_TouchSectorForwardsDownUpDrag()
+	public void TouchSectorForwardsDownUpDrag()
 	{
 		Race.Fresh();
 		var h = Node("t").AddComponent<IRDSUITouchSectorEventHandler>();
@@ -78,7 +78,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job28_GraphicsQualityButtons()
+	public void GraphicsQualityButtons()
 	{
 		Race.Fresh();
 		var q = Gfx();
@@ -88,7 +88,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job28_SavedLevelReappliedByAwake()
+	public void SavedLevelReappliedByAwake()
 	{
 		Race.Fresh();
 		PlayerPrefs.SetInt("GraphicsLevel", 1);
@@ -98,7 +98,7 @@ public class ScreenTests
 		QualitySettings.SetQualityLevel(0);
 		var q = Gfx();
 		Assert.Equal(0, QualitySettings.GetQualityLevel());
-		// issue 12 mend 1: FixedUpdate shows state 0 on the mid button
+		// FixedUpdate shows state 0 on the mid button
 		Frames();
 		Assert.Equal(new[] { false, true, false }, new[] { q.lowBut, q.midBut, q.hiBut }.Select(b => b.state == ButtonState.Normal));
 	}
@@ -120,7 +120,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job29_GarageLiveryClassUpgradesColours()
+	public void GarageLiveryClassUpgradesColours()
 	{
 		var s = Garage(11, 3);
 		PlayerPrefsX.SetFloatArray("11col", new[] { .8117647f, .2f, .3f, 1 });
@@ -145,13 +145,13 @@ public class ScreenTests
 		Assert.Equal(new Color(.8823529f, .87058824f, .87058824f, 1), s.StripesMat.color);
 		s.onCloseColor(); Frames();
 		Assert.Single(Tagged("colorButton"));
-		// issue 19 find 11: reopening the picker puts the buttons back in the same places
+		// reopening the picker puts the buttons back in the same places
 		s.onOpenColorButtons();
 		Assert.Equal("10 130 250 370", Floats(Tagged("colorButton").Select(b => b.transform.localPosition.x).ToArray()));
 	}
 
 	[Fact]
-	public void Job29_NoSavesFirstUpgradeAndCar12Stripes()
+	public void NoSavesFirstUpgradeAndCar12Stripes()
 	{
 		var s = Garage(12, 0);
 		s.maxAcceleration = 4000; s.actualAcceleration = 3800;
@@ -161,10 +161,10 @@ public class ScreenTests
 		s.improveSpeed();
 		Assert.Equal("0.6", Floats(s.currentSpeed.value));
 		Assert.Equal(new[] { 2, 1, 1 }, PlayerPrefsX.GetIntArray("12up"));
-		// issue 19 find 5: near its own maximum the car's bar sits under the max bar (0.8) and an upgrade raises it
+		// near its own maximum the car's bar sits under the max bar (0.8) and an upgrade raises it
 		s.improveAcceleration();
 		Assert.Equal("0.768", Floats(s.currentAcce.value));
-		// issue 12 mend 6: a second purchase goes one more step, where reopening at level 3 puts the bar (0.7, as above)
+		// a second purchase goes one more step, where reopening at level 3 puts the bar (0.7, as above)
 		s.improveSpeed();
 		Assert.Equal("0.7", Floats(s.currentSpeed.value));
 		s.onChangeColor(2);
@@ -178,7 +178,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job30_TrackLengthAndLapRecord()
+	public void TrackLengthAndLapRecord()
 	{
 		Race.Fresh();
 		PlayerPrefs.SetFloat("2lap", 83.5f);
@@ -214,7 +214,7 @@ public class ScreenTests
 	static string Rows(timeAttackHandler h) => string.Join(",", h.classifTimes.Zip(h.classifAliases, (t, a) => t.text + a.text).Take(4));
 
 	[Fact]
-	public void Job31_TimeAttackResults()
+	public void TimeAttackResults()
 	{
 		var h = TimeAttack();
 		var t = Node("3DTRACK");
@@ -229,7 +229,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job31_LeaderboardDisconnected()
+	public void LeaderboardDisconnected()
 	{
 		var h = TimeAttack();
 		GooglePlayManager.signedIn = false;
@@ -239,7 +239,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job32_LiteLockUntilUnlock()
+	public void LiteLockUntilUnlock()
 	{
 		Race.Fresh();
 		var w = new[] { "a", "b" }.Select(n => { var g = Node(n); g.AddComponent<UISprite>(); g.AddComponent<BoxCollider>(); return g; }).ToArray();
@@ -264,7 +264,7 @@ public class ScreenTests
 	static InvBaseItem Item(Slot s, GameObject m = null) => new InvBaseItem { slot = s, minItemLevel = 4, maxItemLevel = 4, attachment = m };
 
 	[Fact]
-	public void Job33_EquipItemsById()
+	public void EquipItemsById()
 	{
 		Race.Fresh();
 		var db = Add<InvDatabase>("db");
@@ -285,7 +285,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job34_EquipRandomItemOnClick()
+	public void EquipRandomItemOnClick()
 	{
 		Race.Fresh();
 		Add<InvDatabase>("db").items.Add(Item(Slot.Weapon));
@@ -300,7 +300,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job35_AttachItemModel()
+	public void AttachItemModel()
 	{
 		Race.Fresh();
 		GameObject M(string n) { var m = Node(n); Resources.Register(n, m); return m; }
@@ -327,7 +327,7 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void Job36_SlotsPickUpAndDrop()
+	public void SlotsPickUpAndDrop()
 	{
 		Race.Fresh();
 		UIItemSlot.draggedItem = null;
