@@ -496,7 +496,7 @@ namespace IRDS.UI
 				{
 					rigidSwitch = true;
 				}
-				if (rigidSwitch && myRigidbody.constraints == 0)
+				if (rigidSwitch && myRigidbody.constraints == RigidbodyConstraints.None)
 				{
 					if (playercar)
 					{
